@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.CtrlsLib.SmartInput;
 using JalleRix.MedDoc.Controls;
 using JalleRix.MedDoc.Utility;
@@ -18,7 +18,7 @@ using JalleRix.Common;
 using JalleRix.Common.GlobalMethods;
 using JalleRix.MedDoc.SysCache;
 using JalleRix.SmallTemplet;
-using DockSuite = MelvaRia.WinFormsUI.DockSuite;
+using DockSuite = WeifenLuo.WinFormsUI.Docking;
 using GlobalMethods = JalleRix.Common.GlobalMethods;
 using NativeMethods = JalleRix.Common.NativeMethods;
 using UserInfo = JalleRix.DataLayer.UserInfo;
@@ -1949,14 +1949,14 @@ namespace JalleRix.MedDoc
             }
             else if (SystemParam.Instance.UserRight.EditDeptDocument.Value)
             {
-                MDSDBLib.UserInfo userInfo = null;
+                JalleRix.DataLayer.UserInfo userInfo = null;
                 DataAccess.GetUserInfo(document.CreatorID, ref userInfo);
                 if (userInfo == null)
                 {
                     GlobalMethods.MessageBox.Show("病历起草者信息查询失败!");
                     // If the creator cannot be found, an empty user object is used. The department
                     // comparison then decides the result against its default department code.
-                    userInfo = new MDSDBLib.UserInfo();
+                    userInfo = new JalleRix.DataLayer.UserInfo();
                 }
                 if (userInfo.DeptCode == SystemParam.Instance.UserInfo.DeptCode)
                 {

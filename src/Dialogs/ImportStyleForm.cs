@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using JalleRix.Common;
 using JalleRix.CtrlsLib;
 using JalleRix.DataLayer;
-using MDSDBLib;
+using JalleRix.DataLayer;
 
 namespace JalleRix.MedDoc.Dialogs
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.Common;
 using JalleRix.DataLayer;
 

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Text;
 using System.Linq;
 
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.Common;
 using JalleRix.DataLayer;
 using JalleRix.CtrlsLib;

@@ -103,7 +103,7 @@ namespace JalleRix.MedDoc.Dialogs
 
             if (!m_bActiveOnly)
             {
-                foreach (MelvaRia.WinFormsUI.DockSuite.IDockContent dockContent in m_medDocCtrl.Documents)
+                foreach (WeifenLuo.WinFormsUI.Docking.IDockContent dockContent in m_medDocCtrl.Documents)
                 {
                     IDocumentForm documentForm = dockContent as IDocumentForm;
 

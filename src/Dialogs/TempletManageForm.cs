@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using JalleRix.CtrlsLib;
 using JalleRix.DataLayer;
 using JalleRix.Common;
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.MedDoc.SysCache;
 using JalleRix.MedDoc;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using MelvaRia.WinFormsUI.DockSuite;
+using WeifenLuo.WinFormsUI.Docking;
 using JalleRix.MedDoc.Document;
 using JalleRix.Common;
 using JalleRix.CtrlsLib;

@@ -29,9 +29,9 @@ namespace JalleRix.MedDoc.DockForms
         public DateTimeForm(MedDocCtrl medDocCtrl)
             : base(medDocCtrl)
         {
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.DockRightAutoHide;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.DockLeft | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockRight
-                | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockTop | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockBottom;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockRightAutoHide;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft | WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight
+                | WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop | WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom;
 
         }
         #endregion

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.ComponentModel;
-using MelvaRia.WinFormsUI.DockSuite;
+using WeifenLuo.WinFormsUI.Docking;
 using System.Collections.Generic;
 using JalleRix.CtrlsLib;
 using JalleRix.Common;
@@ -44,7 +44,7 @@ namespace JalleRix.MedDoc.DockForms
         public DocumentBugForm(MedDocCtrl medDocCtrl)
             : base(medDocCtrl)
         {
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.DockBottom;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockBottom;
             this.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
         }
 

@@ -28,11 +28,11 @@ namespace JalleRix.MedDoc.DockForms
             // toggled.
             this.CloseButtonVisible = false;
             this.HideOnClose = true;
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.DockLeft;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.DockLeft |
-                MelvaRia.WinFormsUI.DockSuite.DockAreas.DockRight |
-                MelvaRia.WinFormsUI.DockSuite.DockAreas.DockTop |
-                MelvaRia.WinFormsUI.DockSuite.DockAreas.DockBottom;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockLeft;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft |
+                WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight |
+                WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop |
+                WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom;
         }
         #endregion
 
@@ -393,7 +393,7 @@ namespace JalleRix.MedDoc.DockForms
             }
             string visitType = VisitInfo.GetVisitTypeStr(visitInfo);
 
-            MDSDBLib.MedDocList docs = null;
+            JalleRix.DataLayer.MedDocList docs = null;
             short nRet = DataAccess.GetDocInfos(patientInfo.ID, visitInfo.ID,
                 visitType, visitInfo.Time, null, ref docs);
             if (nRet != (short)ReturnCode.SUCCESS)
@@ -442,7 +442,7 @@ namespace JalleRix.MedDoc.DockForms
             Hashtable combinDocTable = new Hashtable();
             for (int i = 0; i < docs.Count; i++)
             {
-                MDSDBLib.MedDocInfo docInfo = docs[i];
+                JalleRix.DataLayer.MedDocInfo docInfo = docs[i];
                 if (docInfo == null)
                 {
                     continue;
@@ -463,7 +463,7 @@ namespace JalleRix.MedDoc.DockForms
                 item = new VirtualSubItem(docInfo.ModifierName);
                 docNode.SubItems.Add(item);
 
-                MDSDBLib.DocTypeInfo docType = null;
+                JalleRix.DataLayer.DocTypeInfo docType = null;
                 SysCache.DocTypeCache.Instance.GetDocTypeInfo(docInfo.DocTypeID, ref docType);
                 // A document whose type or host type cannot be found in the cache is listed under
                 // the uncategorised node instead of being dropped.
@@ -473,7 +473,7 @@ namespace JalleRix.MedDoc.DockForms
                     continue;
                 }
 
-                MDSDBLib.DocTypeInfo parentDocType = null;
+                JalleRix.DataLayer.DocTypeInfo parentDocType = null;
                 SysCache.DocTypeCache.Instance.GetDocTypeInfo(docType.HostTypeID, ref parentDocType);
                 if (parentDocType == null)
                 {
@@ -569,10 +569,10 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
-            MDSDBLib.MedDocInfo docInfo = null;
+            JalleRix.DataLayer.MedDocInfo docInfo = null;
             // Only document nodes carry a MedDocInfo; group nodes carry a string marker and are
             // skipped here.
-            docInfo = curNode.Data as MDSDBLib.MedDocInfo;
+            docInfo = curNode.Data as JalleRix.DataLayer.MedDocInfo;
             if (docInfo == null)
             {
                 return;
@@ -590,11 +590,11 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
-            List<MDSDBLib.MedDocInfo> docs = null;
+            List<JalleRix.DataLayer.MedDocInfo> docs = null;
             // The tree's Tag holds the document list set during the last refresh, and the swap
             // below reorders that same list, so the saved order follows from its current sequence
             // rather than from the tree nodes.
-            docs = this.m_VirtualTree.Tag as List<MDSDBLib.MedDocInfo>;
+            docs = this.m_VirtualTree.Tag as List<JalleRix.DataLayer.MedDocInfo>;
             if (docs == null)
             {
                 return;
@@ -613,7 +613,7 @@ namespace JalleRix.MedDoc.DockForms
             }
 
             // 移动成功
-            MDSDBLib.MedDocInfo bakInfo = docs[pos];
+            JalleRix.DataLayer.MedDocInfo bakInfo = docs[pos];
             docs[pos] = docs[targetPos];
             docs[targetPos] = bakInfo;
 
@@ -720,7 +720,7 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
-            MDSDBLib.MedDocInfo docInfo = curNode.Data as MDSDBLib.MedDocInfo;
+            JalleRix.DataLayer.MedDocInfo docInfo = curNode.Data as JalleRix.DataLayer.MedDocInfo;
             if (docInfo == null)
             {
                 return;
@@ -756,7 +756,7 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
-            MDSDBLib.MedDocInfo docInfo = e.Node.Data as MDSDBLib.MedDocInfo;
+            JalleRix.DataLayer.MedDocInfo docInfo = e.Node.Data as JalleRix.DataLayer.MedDocInfo;
             if (docInfo != null)
             {
                 JalleRix.Common.GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
@@ -793,12 +793,12 @@ namespace JalleRix.MedDoc.DockForms
 
                 JalleRix.Common.GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
 
-                List<MDSDBLib.MedDocInfo> docInfos = new List<MDSDBLib.MedDocInfo>();
+                List<JalleRix.DataLayer.MedDocInfo> docInfos = new List<JalleRix.DataLayer.MedDocInfo>();
                 for (int i = 0; i < nCount; i++)
                 {
                     // Children of a group node are always document nodes, so each cast yields a
                     // MedDocInfo in the order shown.
-                    docInfos.Add(e.Node.Nodes[i].Data as MDSDBLib.MedDocInfo);
+                    docInfos.Add(e.Node.Nodes[i].Data as JalleRix.DataLayer.MedDocInfo);
                 }
                 // Merging starts at the first document and uses the group name saved in the node's
                 // Tag as the title.

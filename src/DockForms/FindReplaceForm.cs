@@ -1,6 +1,6 @@
 namespace JalleRix.MedDoc.DockForms
 {
-    using MelvaRia.WinFormsUI.DockSuite;
+    using WeifenLuo.WinFormsUI.Docking;
     using JalleRix.CtrlsLib;
     using JalleRix.Common;
     using JalleRix.DataLayer;

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
 
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.Common;
 using JalleRix.DataLayer;
 using JalleRix.MedDoc.Dialogs;
@@ -52,11 +52,11 @@ namespace JalleRix.MedDoc.DockForms
             : base(medDocCtrl)
         {
             this.HideOnClose = true;
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.DockBottomAutoHide;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.DockLeft |
-                           MelvaRia.WinFormsUI.DockSuite.DockAreas.DockRight |
-                           MelvaRia.WinFormsUI.DockSuite.DockAreas.DockTop |
-                           MelvaRia.WinFormsUI.DockSuite.DockAreas.DockBottom;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockBottomAutoHide;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft |
+                           WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight |
+                           WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop |
+                           WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom;
         }
 
         protected override void OnLoad(EventArgs e)
@@ -139,7 +139,7 @@ namespace JalleRix.MedDoc.DockForms
 
             GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
 
-            List<MDSDBLib.VisitInfo> paraVisitList = null;
+            List<JalleRix.DataLayer.VisitInfo> paraVisitList = null;
             short result = DataAccess.GetPatVisitList(SystemParam.Instance.PatientInfo.ID,
                                                       out paraVisitList);
 
@@ -161,7 +161,7 @@ namespace JalleRix.MedDoc.DockForms
                         TreeNode currentVisitNode = null;
                         for (int i = 0; i < paraVisitList.Count; i++)
                         {
-                            MDSDBLib.VisitInfo visitInfo = paraVisitList[i];
+                            JalleRix.DataLayer.VisitInfo visitInfo = paraVisitList[i];
 
                             if (this.rdbtn_IP.Checked)
                             {
@@ -189,7 +189,7 @@ namespace JalleRix.MedDoc.DockForms
                             if (i < paraVisitList.Count - 1 &&
                                 visitInfo.VisitType == "OP") // only op have next visit time
                             {
-                                MDSDBLib.VisitInfo nextVisitInfo = paraVisitList[i + 1];
+                                JalleRix.DataLayer.VisitInfo nextVisitInfo = paraVisitList[i + 1];
                                 dtNextVisitTime = nextVisitInfo.VisitTime;
                             }
 
@@ -241,7 +241,7 @@ namespace JalleRix.MedDoc.DockForms
         /// Returns the node, or null when the form or patient context is gone or the exam query
         /// failed. In that failure case the node has already been added to the tree.
         /// </summary>
-        private TreeNode CreateVisitNodeList(MDSDBLib.VisitInfo visitInfo, DateTime dtNextVisitTime)
+        private TreeNode CreateVisitNodeList(JalleRix.DataLayer.VisitInfo visitInfo, DateTime dtNextVisitTime)
         {
             if (this.MedDocCtrl == null ||
                this.MedDocCtrl.IsDisposed)

@@ -6,8 +6,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using MDSDBLib;
-using MelvaRia.WinFormsUI.DockSuite;
+using JalleRix.DataLayer;
+using WeifenLuo.WinFormsUI.Docking;
 using McUp = JalleRix.Common.GlobalMethods;
 using SpSys = JalleRix.DataLayer.SystemParam;
 
@@ -321,8 +321,8 @@ namespace JalleRix.MedDoc.DockForms
             // Closing only hides the window. The same instance, with its cached import format, is
             // reused when it is shown again.
             this.HideOnClose = true;
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.Floating;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.Float | MelvaRia.WinFormsUI.DockSuite.DockAreas.Document;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.Floating;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.Float | WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
 
             return;
         }

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text;
-using MelvaRia.WinFormsUI.DockSuite;
+using WeifenLuo.WinFormsUI.Docking;
 using JalleRix.Common;
 using JalleRix.DataLayer;
 using JalleRix.DataLayer.Cache;
 using JalleRix.MedDoc;
 using JalleRix.MedDoc.Dialogs;
 using JalleRix.MedDoc.Document;
-using MDSDBLib;
+using JalleRix.DataLayer;
 
 namespace JalleRix.MedDoc.DockForms
 {

@@ -53,7 +53,7 @@ namespace JalleRix.MedDoc.DockForms
         private ToolStripMenuItem mnuImportByStyle;
         private ToolStripSeparator toolStripSeparator2;
         private RichTextBox m_RichTextBox;
-        private MDSDBLib.ImportConfigInfo m_ImportConfigInfo = null;
+        private JalleRix.DataLayer.ImportConfigInfo m_ImportConfigInfo = null;
 
         protected override void Dispose(bool disposing)
         {
@@ -377,9 +377,9 @@ namespace JalleRix.MedDoc.DockForms
             : base(medDocCtrl)
         {
             this.HideOnClose = true;
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.DockBottomAutoHide;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.DockLeft | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockRight
-                | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockTop | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockBottom;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockBottomAutoHide;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft | WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight
+                | WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop | WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom;
         }
 
         protected override void OnLoad(EventArgs e)
@@ -417,7 +417,7 @@ namespace JalleRix.MedDoc.DockForms
             }
             GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
 
-            List<MDSDBLib.VisitInfo> arListVisitList = null;
+            List<JalleRix.DataLayer.VisitInfo> arListVisitList = null;
             short returnValue = DataAccess.GetPatVisitList(SystemParam.Instance.PatientInfo.ID, ref arListVisitList);
             // Both 0 and 2 count as success. Code 2 is handled like 0, with the list checked for
             // emptiness.
@@ -435,7 +435,7 @@ namespace JalleRix.MedDoc.DockForms
 
                     for (int i = 0; i < arListVisitList.Count; i++)
                     {
-                        MDSDBLib.VisitInfo visitInfo = arListVisitList[i];
+                        JalleRix.DataLayer.VisitInfo visitInfo = arListVisitList[i];
                         //按入院环境筛选
                         if (rdbtn_IP.Checked == true && visitInfo.VisitType != "IP")
                         {
@@ -456,7 +456,7 @@ namespace JalleRix.MedDoc.DockForms
                         {
                             //检验时间判定在两次门诊记录之间，所以要获取下一次门诊的就诊时间，
                             //确定检验记录的查询时间段
-                            MDSDBLib.VisitInfo visitInfo_next = arListVisitList[i + 1];
+                            JalleRix.DataLayer.VisitInfo visitInfo_next = arListVisitList[i + 1];
                             // The next entry is taken from the unfiltered list. So with the
                             // clinic-only filter on, the bound can still be an inpatient visit
                             // time.
@@ -526,7 +526,7 @@ namespace JalleRix.MedDoc.DockForms
             }
         }
 
-        private TreeNode CreateVisitNodeList(MDSDBLib.VisitInfo visitInfo, DateTime dtNextVisitTime)
+        private TreeNode CreateVisitNodeList(JalleRix.DataLayer.VisitInfo visitInfo, DateTime dtNextVisitTime)
         {
             if (MedDocCtrl == null || MedDocCtrl.IsDisposed)
             {
@@ -554,7 +554,7 @@ namespace JalleRix.MedDoc.DockForms
             this.treeView1.Nodes.Add(tnParentNode);
 
             GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
-            List<MDSDBLib.LabTestInfo> arListVisitList = null;
+            List<JalleRix.DataLayer.LabTestInfo> arListVisitList = null;
             short returnValue = 0;
             if (visitInfo.VisitType == "OP")
             {
@@ -578,7 +578,7 @@ namespace JalleRix.MedDoc.DockForms
                     tnParentNode.ForeColor = Color.Blue;
                     for (int i = 0; i < arListVisitList.Count; i++)
                     {
-                        MDSDBLib.LabTestInfo labTestInfo = arListVisitList[i];
+                        JalleRix.DataLayer.LabTestInfo labTestInfo = arListVisitList[i];
 
                         TreeNode tnNode = new TreeNode();
                         tnNode.Tag = labTestInfo;
@@ -626,7 +626,7 @@ namespace JalleRix.MedDoc.DockForms
             {
                 return;
             }
-            MDSDBLib.LabTestInfo labTestInfo = treeNode.Tag as MDSDBLib.LabTestInfo;
+            JalleRix.DataLayer.LabTestInfo labTestInfo = treeNode.Tag as JalleRix.DataLayer.LabTestInfo;
             if (labTestInfo == null)
             {
                 return;
@@ -644,7 +644,7 @@ namespace JalleRix.MedDoc.DockForms
             dataGridView1.Tag = labTestInfo;
 
             GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
-            List<MDSDBLib.TestResultInfo> arListTestResult = null;
+            List<JalleRix.DataLayer.TestResultInfo> arListTestResult = null;
             short returnValue = DataAccess.GetTestResultList(labTestInfo.TestID, ref arListTestResult);
             switch (returnValue)
             {
@@ -658,7 +658,7 @@ namespace JalleRix.MedDoc.DockForms
 
                     for (int i = 0; i < arListTestResult.Count; i++)
                     {
-                        MDSDBLib.TestResultInfo testResult = arListTestResult[i];
+                        JalleRix.DataLayer.TestResultInfo testResult = arListTestResult[i];
 
                         int rowIndex = dataGridView1.Rows.Add();
                         DataGridViewRow row = dataGridView1.Rows[rowIndex];
@@ -713,7 +713,7 @@ namespace JalleRix.MedDoc.DockForms
                 return false;
             }
 
-            MDSDBLib.LabTestInfo labTestInfo = dataGridView1.Tag as MDSDBLib.LabTestInfo;
+            JalleRix.DataLayer.LabTestInfo labTestInfo = dataGridView1.Tag as JalleRix.DataLayer.LabTestInfo;
             if (labTestInfo == null)
             {
                 return false;
@@ -728,7 +728,7 @@ namespace JalleRix.MedDoc.DockForms
                 return false;
             }
 
-            MDSDBLib.LabTestInfo labTestInfo = dataGridView1.Tag as MDSDBLib.LabTestInfo;
+            JalleRix.DataLayer.LabTestInfo labTestInfo = dataGridView1.Tag as JalleRix.DataLayer.LabTestInfo;
             if (labTestInfo == null)
             {
                 return false;
@@ -761,7 +761,7 @@ namespace JalleRix.MedDoc.DockForms
                 return false;
             }
 
-            MDSDBLib.LabTestInfo labTestInfo = dataGridView1.Tag as MDSDBLib.LabTestInfo;
+            JalleRix.DataLayer.LabTestInfo labTestInfo = dataGridView1.Tag as JalleRix.DataLayer.LabTestInfo;
             if (labTestInfo == null || string.IsNullOrEmpty(labTestInfo.Subject))
             {
                 return false;
@@ -789,7 +789,7 @@ namespace JalleRix.MedDoc.DockForms
                 return false;
             }
 
-            MDSDBLib.LabTestInfo labTestInfo = dataGridView1.Tag as MDSDBLib.LabTestInfo;
+            JalleRix.DataLayer.LabTestInfo labTestInfo = dataGridView1.Tag as JalleRix.DataLayer.LabTestInfo;
             // The specimen is refused when the subject is empty, even if a specimen exists.
             if (labTestInfo == null || string.IsNullOrEmpty(labTestInfo.Subject))
             {
@@ -914,7 +914,7 @@ namespace JalleRix.MedDoc.DockForms
         /// after OK so the next use reloads it. A failed load is not cached, so it is retried on
         /// every menu open.
         /// </summary>
-        private MDSDBLib.ImportConfigInfo GetImportConfigInfo()
+        private JalleRix.DataLayer.ImportConfigInfo GetImportConfigInfo()
         {
             if (m_ImportConfigInfo != null)
             {
@@ -925,7 +925,7 @@ namespace JalleRix.MedDoc.DockForms
             {
                 return null;
             }
-            List<MDSDBLib.ImportConfigInfo> results = null;
+            List<JalleRix.DataLayer.ImportConfigInfo> results = null;
             short returnValue = DataAccess.GetImportConfigInfo(user.ID, "LAB", ref results);
             if (returnValue != 0)
             {
@@ -977,12 +977,12 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
-            MDSDBLib.LabTestInfo labTestInfo = dataGridView1.Tag as MDSDBLib.LabTestInfo;
+            JalleRix.DataLayer.LabTestInfo labTestInfo = dataGridView1.Tag as JalleRix.DataLayer.LabTestInfo;
             if (labTestInfo == null)
             {
                 return;
             }
-            MDSDBLib.ImportConfigInfo importConfigInfo = GetImportConfigInfo();
+            JalleRix.DataLayer.ImportConfigInfo importConfigInfo = GetImportConfigInfo();
             if (importConfigInfo == null)
             {
                 return;
@@ -1184,7 +1184,7 @@ namespace JalleRix.MedDoc.DockForms
                 mnuImportSelected.Enabled = true;
                 mnuImportCombined.Enabled = true;
             }
-            if (dataGridView1.Tag is MDSDBLib.LabTestInfo)
+            if (dataGridView1.Tag is JalleRix.DataLayer.LabTestInfo)
             {
                 mnuImportLabTestNo.Enabled = true;
                 mnuImportLabTestName.Enabled = true;
@@ -1192,13 +1192,13 @@ namespace JalleRix.MedDoc.DockForms
                 mnuImportLabTestTime.Enabled = true;
             }
 
-            MDSDBLib.ImportConfigInfo importConfigInfo = GetImportConfigInfo();
+            JalleRix.DataLayer.ImportConfigInfo importConfigInfo = GetImportConfigInfo();
             if (importConfigInfo == null)
             {
                 return;
             }
             mnuImportByStyle.Visible = true;
-            if (dataGridView1.Tag is MDSDBLib.LabTestInfo)
+            if (dataGridView1.Tag is JalleRix.DataLayer.LabTestInfo)
             {
                 mnuImportByStyle.Enabled = true;
             }

@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using JalleRix.DataLayer;
 using JalleRix.Common;
-using MDSDBLib;
+using JalleRix.DataLayer;
 
 namespace JalleRix.MedDoc.DockForms
 {
@@ -79,11 +79,11 @@ namespace JalleRix.MedDoc.DockForms
             // With HideOnClose, closing the panel hides it and keeps the instance, so the same
             // form and its cached format are reused.
             this.HideOnClose = true;
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.DockBottomAutoHide;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.DockLeft
-                | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockRight
-                | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockTop
-                | MelvaRia.WinFormsUI.DockSuite.DockAreas.DockBottom;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockBottomAutoHide;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft
+                | WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight
+                | WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop
+                | WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom;
         }
         #endregion
         #region protected override methods

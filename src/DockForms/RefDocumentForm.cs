@@ -1,7 +1,7 @@
 namespace JalleRix.MedDoc.DockForms
 {
-    using MelvaRia.WinFormsUI.DockSuite;
-    using MDSDBLib;
+    using WeifenLuo.WinFormsUI.Docking;
+    using JalleRix.DataLayer;
     using JalleRix.Common;
     using JalleRix.CtrlsLib;
     using JalleRix.CtrlsLib.VirtualTreeView;
@@ -17,7 +17,7 @@ namespace JalleRix.MedDoc.DockForms
     using System.Drawing;
     using System.Text;
     using System.Windows.Forms;
-    using VisitInfo = MDSDBLib.VisitInfo;
+    using VisitInfo = JalleRix.DataLayer.VisitInfo;
 
     internal class RefDocumentForm : DockContentBase
     {

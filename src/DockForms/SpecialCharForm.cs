@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Drawing;
 using System.Windows.Forms;
-using MelvaRia.WinFormsUI.DockSuite;
+using WeifenLuo.WinFormsUI.Docking;
 using JalleRix.DataLayer;
 using JalleRix.CtrlsLib;
 using JalleRix.Common;

@@ -14,8 +14,8 @@ using JalleRix.MedDoc.Document;
 using JalleRix.CtrlsLib;
 using JalleRix.CtrlsLib.TabControl;
 using JalleRix.CtrlsLib.VirtualTreeView;
-using MelvaRia.WinFormsUI.DockSuite;
-using MDSDBLib;
+using WeifenLuo.WinFormsUI.Docking;
+using JalleRix.DataLayer;
 
 namespace JalleRix.MedDoc.DockForms
 {

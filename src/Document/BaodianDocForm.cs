@@ -40,8 +40,8 @@ namespace JalleRix.MedDoc.Document
             InitializeComponent();
 
             //Set Attributes of DockContent
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.Document;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.Document;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.Document;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
 
             //Set Attributes of Editor Control
             this.medEditor1.BackColor = SystemColors.AppWorkspace;
@@ -296,7 +296,7 @@ namespace JalleRix.MedDoc.Document
 
             return CreateDocument(byteSmdfData);
         }
-        public short CreateDocument(MDSDBLib.DocTypeInfo docTypeInfo)
+        public short CreateDocument(JalleRix.DataLayer.DocTypeInfo docTypeInfo)
         {
             m_bFromCache = false;
 
@@ -315,7 +315,7 @@ namespace JalleRix.MedDoc.Document
 
             return CreateDocument(byteSmdfData);
         }
-        public short CreateDocument(MDSDBLib.TempletInfo templetInfo)
+        public short CreateDocument(JalleRix.DataLayer.TempletInfo templetInfo)
         {
             m_bFromCache = false;
 
@@ -370,7 +370,7 @@ namespace JalleRix.MedDoc.Document
             if (MedDocCtrl == null || MedDocCtrl.IsDisposed)
                 return 0;
 
-            MDSDBLib.DocTypeInfo docTypeInfo = null;
+            JalleRix.DataLayer.DocTypeInfo docTypeInfo = null;
             SysCache.DocTypeCache.Instance.GetDocTypeInfo(m_document.DocTypeID, ref docTypeInfo);
             if (docTypeInfo == null)
             {
@@ -419,7 +419,7 @@ namespace JalleRix.MedDoc.Document
 
             //从服务端保存病历数据
             DataLayer.DocumentState nPrevDocState = m_document.DocState;
-            MDSDBLib.MedDocInfo medDocInfo = m_document.ToDocInfo();
+            JalleRix.DataLayer.MedDocInfo medDocInfo = m_document.ToDocInfo();
             // The save target depends on the state before saving. New is inserted, Editing
             // overwrites the same DocID, and any other state, such as Revision, updates from the
             // previous version ID.
@@ -602,7 +602,7 @@ namespace JalleRix.MedDoc.Document
             VisitInfo visitInfo = SystemParam.Instance.VisitInfo;
 
             //检查文档修订的用户权限
-            MDSDBLib.DocTypeInfo docTypeInfo = null;
+            JalleRix.DataLayer.DocTypeInfo docTypeInfo = null;
             short shRet = SysCache.DocTypeCache.Instance.GetDocTypeInfo(m_document.DocTypeID, ref docTypeInfo);
             if (shRet != 0 || docTypeInfo == null)
             {
@@ -633,7 +633,7 @@ namespace JalleRix.MedDoc.Document
                 return shRet;
             }
 
-            MDSDBLib.DocStatusInfo docStatusInfo = new MDSDBLib.DocStatusInfo();
+            JalleRix.DataLayer.DocStatusInfo docStatusInfo = new JalleRix.DataLayer.DocStatusInfo();
             docStatusInfo.DocID = m_document.DocID;
             // Status "1" locks the record on the server for this user. When the editor switch
             // fails below, it is set back to "0" so the lock is not left behind.
@@ -720,7 +720,7 @@ namespace JalleRix.MedDoc.Document
             }
 
             //获得之前版本病历文档的基本信息
-            MDSDBLib.MedDocInfo medDocInfo = null;
+            JalleRix.DataLayer.MedDocInfo medDocInfo = null;
             short shRet = DataAccess.GetDocInfo(szPrevDocID, false, ref medDocInfo);
             if (shRet != 0)
             {
@@ -775,7 +775,7 @@ namespace JalleRix.MedDoc.Document
                 m_document.DocState == DataLayer.DocumentState.Filtered)
                 return 0;
 
-            MDSDBLib.DocStatusInfo docStatusInfo = new MDSDBLib.DocStatusInfo();
+            JalleRix.DataLayer.DocStatusInfo docStatusInfo = new JalleRix.DataLayer.DocStatusInfo();
             // A Revision's lock is held on the previous version ID, the one that was locked when
             // editing began.
             if (m_document.DocState == DataLayer.DocumentState.Revision)
@@ -865,7 +865,7 @@ namespace JalleRix.MedDoc.Document
             }
 
             //将服务器端病历文档设置为待编辑状态
-            MDSDBLib.DocStatusInfo docStatusInfo = new MDSDBLib.DocStatusInfo();
+            JalleRix.DataLayer.DocStatusInfo docStatusInfo = new JalleRix.DataLayer.DocStatusInfo();
             docStatusInfo.DocID = m_document.DocID;
             docStatusInfo.DocStatus = "1";
             docStatusInfo.OperatorID = modifier.ID;
@@ -971,7 +971,7 @@ namespace JalleRix.MedDoc.Document
             }
 
             //保存病历模板
-            MDSDBLib.TempletInfo templetInfo = dlg.TempletInfo;
+            JalleRix.DataLayer.TempletInfo templetInfo = dlg.TempletInfo;
             shRet = DataAccess.SaveUserTemplet(templetInfo, smdfData);
             if (shRet != 0)
             {
@@ -993,14 +993,14 @@ namespace JalleRix.MedDoc.Document
 
             //删除现存的文档,Revision状态的文档删除其上一个版本。
             //由插入点得到的DocumentInfo肯定包含DocID
-            MDSDBLib.MedDocInfo medDocInfo = m_document.ToDocInfo();
+            JalleRix.DataLayer.MedDocInfo medDocInfo = m_document.ToDocInfo();
             if (m_document.DocState == DataLayer.DocumentState.Revision)
             {
                 medDocInfo.DocID = m_document.GetPrevVersionID();
             }
             DocumentInfo delDocInfo = DocumentInfo.Create(medDocInfo, false);
 
-            MDSDBLib.DocStatusInfo docStatusInfo = new MDSDBLib.DocStatusInfo();
+            JalleRix.DataLayer.DocStatusInfo docStatusInfo = new JalleRix.DataLayer.DocStatusInfo();
             docStatusInfo.DocID = delDocInfo.DocID;
             docStatusInfo.OperatorID = userInfo.ID;
             docStatusInfo.OperatorName = userInfo.Name;
@@ -1154,7 +1154,7 @@ namespace JalleRix.MedDoc.Document
                     string.Format("文档“{0}”加载失败!", mainDocument.DocTitle));
                 return 1;
             }
-            MDSDBLib.DocTypeInfo lastDocTypeInfo = null;
+            JalleRix.DataLayer.DocTypeInfo lastDocTypeInfo = null;
             SysCache.DocTypeCache.Instance.GetDocTypeInfo(mainDocument.DocTypeID, ref lastDocTypeInfo);
 
             //加载所有的归并病历
@@ -1186,7 +1186,7 @@ namespace JalleRix.MedDoc.Document
                 bNeedPrint = (i >= nPrintFromIndex);
 
                 //查询上一份病历是否需要强制分页成整数
-                MDSDBLib.DocTypeInfo docTypeInfo = null;
+                JalleRix.DataLayer.DocTypeInfo docTypeInfo = null;
                 SysCache.DocTypeCache.Instance.GetDocTypeInfo(currDocument.DocTypeID, ref docTypeInfo);
                 // A blank page is inserted when this record needs whole-page numbering or the
                 // previous one must end on an empty page. The previous type is the one from the
@@ -1267,7 +1267,7 @@ namespace JalleRix.MedDoc.Document
                 {
                     //请求获得属于同一病历迭代树最新版本的病历
                     string szDocSetID = refrDocs[i].DocSetID;
-                    MDSDBLib.MedDocInfo latestDocInfo = null;
+                    JalleRix.DataLayer.MedDocInfo latestDocInfo = null;
                     DataAccess.GetLatestDocID(szDocSetID, ref latestDocInfo);
                     if (latestDocInfo != null)
                         refrDocs[i] = DocumentInfo.Create(latestDocInfo, true);

@@ -1,6 +1,6 @@
 using System;
 
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.Common;
 using JalleRix.DataLayer;
 

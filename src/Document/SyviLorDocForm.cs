@@ -4,7 +4,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.Common;
 using JalleRix.CtrlsLib;
 using JalleRix.DataLayer;
@@ -38,8 +38,8 @@ namespace JalleRix.MedDoc.Document
         {
             this.InitializeComponent();
 
-            this.ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.Document;
-            this.DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.Document;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.Document;
+            this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
             this.medEditor1.BackColor = SystemColors.AppWorkspace;
 
             this.medEditor1.DocumentChanged +=

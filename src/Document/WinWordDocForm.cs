@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using MDSDBLib;
+using JalleRix.DataLayer;
 using JalleRix.Common;
 using JalleRix.DataLayer;
 using JalleRix.MedDoc.DockForms;
@@ -66,8 +66,8 @@ namespace JalleRix.MedDoc.Document
         {
             InitializeComponent();
 
-            ShowHint = MelvaRia.WinFormsUI.DockSuite.DockState.Document;
-            DockAreas = MelvaRia.WinFormsUI.DockSuite.DockAreas.Document;
+            ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.Document;
+            DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
 
             winWordCtrl1.ShowInternalMenuStrip = true;
         }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using JalleRix.Common;             //通用类型
 using JalleRix.DataLayer;
-using MDSDBLib;
+using JalleRix.DataLayer;
 
 namespace JalleRix.MedDoc.SysCache
 {

@@ -8,7 +8,7 @@ using JalleRix.DataLayer;
 using GlobalMethods = JalleRix.Common.GlobalMethods;
 using AppMisc = JalleRix.Common.GlobalMethods.AppMisc;
 using JalleRix.MedDoc.Document;
-using MelvaRia.WinFormsUI.DockSuite;
+using WeifenLuo.WinFormsUI.Docking;
 
 namespace JalleRix.MedDoc.SysCache
 {

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using JalleRix.Common;
 using JalleRix.DataLayer;
-using MDSDBLib;
+using JalleRix.DataLayer;
 using System.IO;
 
 namespace JalleRix.MedDoc.SysCache

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using MelvaRia.WinFormsUI.DockSuite;
-using MDSDBLib;
+using WeifenLuo.WinFormsUI.Docking;
+using JalleRix.DataLayer;
 using JalleRix.Common;
 using JalleRix.DataLayer;
 using JalleRix.MedDoc.Document;

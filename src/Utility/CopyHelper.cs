@@ -113,7 +113,7 @@ namespace JalleRix.MedDoc.Utility {
             DockForms.ClipboardForm clipboardForm = m_MedDocCtrl.ClipboardForm;
             // While the clipboard panel is not showing, a copy only counts toward the auto-popup
             // and is held for display later.
-            if (clipboardForm == null || clipboardForm.IsDisposed || !clipboardForm.Visible || clipboardForm.DockState == MelvaRia.WinFormsUI.DockSuite.DockState.Hidden || clipboardForm.DockState == MelvaRia.WinFormsUI.DockSuite.DockState.Unknown) {
+            if (clipboardForm == null || clipboardForm.IsDisposed || !clipboardForm.Visible || clipboardForm.DockState == WeifenLuo.WinFormsUI.Docking.DockState.Hidden || clipboardForm.DockState == WeifenLuo.WinFormsUI.Docking.DockState.Unknown) {
                 if (document == null || !document.MedEditor.ContainsFocus) {
                     return;
                 }

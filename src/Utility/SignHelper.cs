@@ -5,7 +5,7 @@ using JalleRix.MedDoc.Document;
 using JalleRix.MedDoc.SysCache;
 using JalleRix.MedSign;
 using JalleRix.PadWrapper.Baodian;
-using MDSDBLib;
+using JalleRix.DataLayer;
 
 namespace JalleRix.MedDoc.Utility
 {

@@ -11,7 +11,7 @@ using JalleRix.DataLayer;
 using JalleRix.MedDoc.Document;
 using JalleRix.PadWrapper.Baodian;
 
-using MDSDBLib;
+using JalleRix.DataLayer;
 
 namespace JalleRix.MedDoc.Utility
 {

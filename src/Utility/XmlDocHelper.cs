@@ -128,7 +128,7 @@ namespace JalleRix.MedDoc.Utility
             // SaveXmlFileToFTP then returns early, so such records get no XML upload.
             string szDocTypeID = documentForm.Document.DocTypeID;
 
-            MDSDBLib.DocTypeInfo pDocTypeInfo = null;
+            JalleRix.DataLayer.DocTypeInfo pDocTypeInfo = null;
             DocTypeCache.Instance.GetDocTypeInfo(szDocTypeID, ref pDocTypeInfo);
             if (pDocTypeInfo == null || !pDocTypeInfo.IsStruct)
             {
@@ -303,11 +303,11 @@ namespace JalleRix.MedDoc.Utility
             // each format's paths resolve against its own server.
             if (szFileFormat == "xml")
             {
-                ftpAccess = MDSDBLib.SystemParam.Instance.GetXDBFtpAccess();
+                ftpAccess = JalleRix.DataLayer.SystemParam.Instance.GetXDBFtpAccess();
             }
             else
             {
-                ftpAccess = MDSDBLib.SystemParam.Instance.GetExFtpAccess();
+                ftpAccess = JalleRix.DataLayer.SystemParam.Instance.GetExFtpAccess();
             }
 
             if (ftpAccess == null)
@@ -325,14 +325,14 @@ namespace JalleRix.MedDoc.Utility
                 return 3;
             }
 
-            MDSDBLib.MedDocInfo oMedDocInfo = document.ToDocInfo();
+            JalleRix.DataLayer.MedDocInfo oMedDocInfo = document.ToDocInfo();
             // The path of the previous version is built from the current record's info with DocID
             // swapped for the previous version ID. Only that one older file is removed, and the
             // previous copy is cleared before the new one is written.
             oMedDocInfo.DocID = document.GetPrevVersionID();
 
             string szPrevPath = null;
-            szPrevPath = MDSDBLib.SystemParam.Instance.GetFtpDocPath(oMedDocInfo, szFileFormat);
+            szPrevPath = JalleRix.DataLayer.SystemParam.Instance.GetFtpDocPath(oMedDocInfo, szFileFormat);
 
             //删除前一版本的文件
             if (ftpAccess.ResExists(szPrevPath, false) && !ftpAccess.DeleteFile(szPrevPath))
@@ -351,7 +351,7 @@ namespace JalleRix.MedDoc.Utility
             oMedDocInfo.DocID = document.DocID;
             // The variable now holds the path for the current version and is reused as the upload
             // target.
-            szPrevPath = MDSDBLib.SystemParam.Instance.GetFtpDocPath(oMedDocInfo, szFileFormat);
+            szPrevPath = JalleRix.DataLayer.SystemParam.Instance.GetFtpDocPath(oMedDocInfo, szFileFormat);
 
             //上传至FTP
             string szRemoteDir = GlobalMethods.IO.GetFilePath(szPrevPath);
@@ -403,11 +403,11 @@ namespace JalleRix.MedDoc.Utility
             FtpAccess ftpAccess = null;
             if (szFileFormat == "xml")
             {
-                ftpAccess = MDSDBLib.SystemParam.Instance.GetXDBFtpAccess();
+                ftpAccess = JalleRix.DataLayer.SystemParam.Instance.GetXDBFtpAccess();
             }
             else
             {
-                ftpAccess = MDSDBLib.SystemParam.Instance.GetExFtpAccess();
+                ftpAccess = JalleRix.DataLayer.SystemParam.Instance.GetExFtpAccess();
             }
 
             if (ftpAccess == null)
@@ -421,10 +421,10 @@ namespace JalleRix.MedDoc.Utility
                 return 3;
             }
 
-            MDSDBLib.MedDocInfo oMedDocInfo = document.ToDocInfo();
+            JalleRix.DataLayer.MedDocInfo oMedDocInfo = document.ToDocInfo();
 
             string szPrevPath = null;
-            szPrevPath = MDSDBLib.SystemParam.Instance.GetFtpDocPath(oMedDocInfo, szFileFormat);
+            szPrevPath = JalleRix.DataLayer.SystemParam.Instance.GetFtpDocPath(oMedDocInfo, szFileFormat);
 
             //删除当前病历的文件
             if (!ftpAccess.DeleteFile(szPrevPath))
