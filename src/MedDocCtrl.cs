@@ -15,7 +15,7 @@ using JalleRix.MedDoc.DockForms;
 using JalleRix.MedDoc.Menus;
 using JalleRix.DataLayer;
 using JalleRix.Common;
-using JalleRix.Common.GlobalMethods;
+using static JalleRix.Common.GlobalMethods;
 using JalleRix.MedDoc.SysCache;
 using JalleRix.SmallTemplet;
 using DockSuite = WeifenLuo.WinFormsUI.Docking;

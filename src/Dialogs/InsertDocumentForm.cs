@@ -664,7 +664,7 @@ namespace JalleRix.MedDoc.Dialogs
             // same check and refuses templates that have not passed.
             m_currTempletInfo = templetInfo;
 
-            DocTypeCache.Instance.GetDocTypeInfo(templetInfo.DocTypeID, out docTypeInfo);
+            DocTypeCache.Instance.GetDocTypeInfo(templetInfo.DocTypeID, ref docTypeInfo);
             if (docTypeInfo == null)
                 return;
 
@@ -797,7 +797,7 @@ namespace JalleRix.MedDoc.Dialogs
             //是否是独立签章病程
             string szDocTypeID = m_DocumentForm.Document.DocTypeID;
             DocTypeInfo docTypeInfo = null;
-            DocTypeCache.Instance.GetDocTypeInfo(szDocTypeID, out docTypeInfo);
+            DocTypeCache.Instance.GetDocTypeInfo(szDocTypeID, ref docTypeInfo);
             if (docTypeInfo == null)
             {
                 GlobalMethods.UI.SetCursor(this, Cursors.Default);

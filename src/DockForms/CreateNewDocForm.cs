@@ -440,7 +440,7 @@ namespace JalleRix.MedDoc.DockForms
             List<TempletInfo> templetInfos = null;
             // Empty strings are passed for the other filters; only the document type narrows the
             // query.
-            short shRet = DataAccess.GetUserTempletInfos(string.Empty, strDocType, string.Empty, out templetInfos);
+            short shRet = DataAccess.GetUserTempletInfos(string.Empty, strDocType, string.Empty, ref templetInfos);
             if (shRet != 0)
             {
                 GlobalMethods.MessageBox.Show("用户模板列表加载失败!");
@@ -465,7 +465,7 @@ namespace JalleRix.MedDoc.DockForms
             string defaultTempletID = null;
             // The return code is not checked. If defaultTempletID stays null, no node is
             // underlined.
-            shRet = DataAccess.GetDeptDefaultTemplet(strDeptCode, strDocType, out defaultTempletID);
+            shRet = DataAccess.GetDeptDefaultTemplet(strDeptCode, strDocType, ref defaultTempletID);
             virtualTree1.SuspendLayout();
 
             //生成“我创建的模板”、“科室共享的模板”和“全院共享的模板”节点
@@ -748,7 +748,7 @@ namespace JalleRix.MedDoc.DockForms
             }
 
             DocTypeInfo docTypeInfo = null;
-            short shRet = DocTypeCache.Instance.GetDocTypeInfo(templetInfo.DocTypeID, out docTypeInfo);
+            short shRet = DocTypeCache.Instance.GetDocTypeInfo(templetInfo.DocTypeID, ref docTypeInfo);
             if (shRet != 0)
             {
                 GlobalMethods.MessageBox.Show("模板对应的文档类型信息查询失败,无法创建文档!");
@@ -841,7 +841,7 @@ namespace JalleRix.MedDoc.DockForms
             //下级文档类型ID
             string strDocTypeID = activeDoc.Document.DocTypeID;
             DocTypeInfo docType = null;
-            DocTypeCache.Instance.GetDocTypeInfo(strDocTypeID, out docType);
+            DocTypeCache.Instance.GetDocTypeInfo(strDocTypeID, ref docType);
             if (docType == null)
             {
                 return;
@@ -850,7 +850,7 @@ namespace JalleRix.MedDoc.DockForms
             //上级文档类型ID
             string strDocPrentTypeID = docType.HostTypeID;
             DocTypeInfo docPrentType = null;
-            DocTypeCache.Instance.GetDocTypeInfo(strDocPrentTypeID, out docPrentType);
+            DocTypeCache.Instance.GetDocTypeInfo(strDocPrentTypeID, ref docPrentType);
             // Merging applies only when the parent type of the new document is named exactly
             // "病程记录".
             if (docPrentType == null || docPrentType.DocTypeName != "病程记录")
@@ -869,7 +869,7 @@ namespace JalleRix.MedDoc.DockForms
             MedDocList medDocInfos = null;
             // Fetches every document of this patient visit. The loop below keeps those whose type
             // shares the same host type as the current one.
-            DataAccess.GetDocInfos(strPatientID, strVisitID, strVisitType, visitTime, null, out medDocInfos);
+            DataAccess.GetDocInfos(strPatientID, strVisitID, strVisitType, visitTime, null, ref medDocInfos);
             if (medDocInfos == null || medDocInfos.Count <= 0)
             {
                 return;
@@ -881,7 +881,7 @@ namespace JalleRix.MedDoc.DockForms
                 MedDocInfo medDocInfo = medDocInfos[i];
                 strDocTypeID = medDocInfo.DocTypeID;
                 docType = null;
-                DocTypeCache.Instance.GetDocTypeInfo(strDocTypeID, out docType);
+                DocTypeCache.Instance.GetDocTypeInfo(strDocTypeID, ref docType);
                 if (docType == null)
                 {
                     continue;

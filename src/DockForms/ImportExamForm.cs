@@ -627,7 +627,7 @@ namespace JalleRix.MedDoc.DockForms
             }
 
             List<ImportConfigInfo> paraListConfigInfo = null;
-            short result = DataAccess.GetImportConfigInfo(userInfo.ID, "EXAM", out paraListConfigInfo);
+            short result = DataAccess.GetImportConfigInfo(userInfo.ID, "EXAM", ref paraListConfigInfo);
             if (result != 0)
             {
                 return null;

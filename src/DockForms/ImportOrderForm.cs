@@ -321,7 +321,7 @@ namespace JalleRix.MedDoc.DockForms
             // Closing only hides the window. The same instance, with its cached import format, is
             // reused when it is shown again.
             this.HideOnClose = true;
-            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.Floating;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.Float;
             this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.Float | WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
 
             return;

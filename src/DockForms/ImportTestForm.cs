@@ -418,7 +418,7 @@ namespace JalleRix.MedDoc.DockForms
             GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
 
             List<JalleRix.DataLayer.VisitInfo> arListVisitList = null;
-            short returnValue = DataAccess.GetPatVisitList(SystemParam.Instance.PatientInfo.ID, ref arListVisitList);
+            short returnValue = DataAccess.GetPatVisitList(SystemParam.Instance.PatientInfo.ID, out arListVisitList);
             // Both 0 and 2 count as success. Code 2 is handled like 0, with the list checked for
             // emptiness.
             switch (returnValue)

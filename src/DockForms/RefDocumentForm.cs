@@ -431,7 +431,7 @@ namespace JalleRix.MedDoc.DockForms
             if (data != null)
             {
                 MedDocList mdsDocInfos = null;
-                if (DataAccess.GetDocInfos(data.PatientID, data.VisitID, data.VisitType, data.VisitTime, null, out mdsDocInfos) != 0)
+                if (DataAccess.GetDocInfos(data.PatientID, data.VisitID, data.VisitType, data.VisitTime, null, ref mdsDocInfos) != 0)
                 {
                     GlobalMethods.MessageBox.Show("新病历列表下载失败!");
                 }
@@ -475,7 +475,7 @@ namespace JalleRix.MedDoc.DockForms
                             DocTypeInfo docTypeInfo = null;
                             // A document whose own type, or whose host type, is not found in the
                             // cache goes into the "未被归类的病历" group instead of a typed group.
-                            SysCache.DocTypeCache.Instance.GetDocTypeInfo(info2.DocTypeID, out docTypeInfo);
+                            SysCache.DocTypeCache.Instance.GetDocTypeInfo(info2.DocTypeID, ref docTypeInfo);
                             if (docTypeInfo == null)
                             {
                                 node2.Nodes.Add(newNode);
@@ -483,7 +483,7 @@ namespace JalleRix.MedDoc.DockForms
                             else
                             {
                                 DocTypeInfo hostDocTypeInfo = null;
-                                SysCache.DocTypeCache.Instance.GetDocTypeInfo(docTypeInfo.HostTypeID, out hostDocTypeInfo);
+                                SysCache.DocTypeCache.Instance.GetDocTypeInfo(docTypeInfo.HostTypeID, ref hostDocTypeInfo);
                                 if (hostDocTypeInfo == null)
                                 {
                                     node2.Nodes.Add(newNode);

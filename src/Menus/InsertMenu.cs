@@ -3,30 +3,12 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Drawing;
 using JalleRix.Common;
-using JalleRix.CommonComponents.Controls;
 using JalleRix.DataLayer;
-using CommonLibrary;
-using CommonLibrary.OperationLog;
-using CommonLibrary.CPCommon;
 using JalleRix.MedDoc.Document;
-using JalleRix.CommonComponents.Controls;
 using JalleRix.MedDoc.Utility;
-using JalleRix.MedDoc.Forms;
 using JalleRix.MedDoc.Menus;
-using JalleRix.MedDoc.Messages;
 using JalleRix.MedDoc.Properties;
-using JalleRix.MedDoc.Toolbars;
-using JalleRix.MedDoc.ShortCutKey;
-using JalleRix.CommonComponents.Document;
-using JalleRix.CommonComponents.Utility;
-using JalleRix.CommonComponents.Controls;
-using JalleRix.CommonComponents.Document;
-using JalleRix.CommonComponents.Forms;
-using JalleRix.CommonComponents.Adapters;
-using JalleRix.CommonComponents.ShortCutKey;
 using JalleRix.DataLayer;
-using JalleRix.DataLayer.Params;
-using JalleRix.DataLayer.SmallTemplet;
 
 namespace JalleRix.MedDoc.Menus
 {

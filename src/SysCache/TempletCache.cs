@@ -218,7 +218,7 @@ namespace JalleRix.MedDoc.SysCache
             }
 
             string szModifyTime = null;
-            if (!GlobalMethods.Xml.GetXmlNodeValue(xmlNodeItem, "./@ModifyTime", out szModifyTime))
+            if (!GlobalMethods.Xml.GetXmlNodeValue(xmlNodeItem, "./@ModifyTime", ref szModifyTime))
             {
                 return DateTime.Now;
             }
