@@ -219,6 +219,40 @@ namespace JalleRix.DataLayer
         }
 
         /// <summary>
+        /// 查询病人信息
+        /// </summary>
+        public static short GetPatientInfo(string szPatientID, ref PatientInfo patientInfo)
+        {
+            PatientInfo result = null;
+            short shRet = QueryRows("SELECT * FROM patients WHERE patient_id = @patient_id",
+                reader =>
+                {
+                    result = new PatientInfo();
+                    result.ID = ReadString(reader, "patient_id");
+                    result.Name = ReadString(reader, "patient_name");
+                    result.Gender = ReadString(reader, "gender");
+                    result.GenderCode = ReadString(reader, "gender_code");
+                    result.BirthTime = ReadTime(reader, "birth_time", DateTime.MinValue);
+                    result.BirthPlace = ReadString(reader, "birth_place");
+                    result.Marital = ReadString(reader, "marital");
+                    result.MaritalCode = ReadString(reader, "marital_code");
+                    result.FamilyAddr = ReadString(reader, "family_addr");
+                    result.Department = ReadString(reader, "work_unit");
+                    result.Occupation = ReadString(reader, "occupation");
+                    result.OccupationCode = ReadString(reader, "occupation_code");
+                    result.RaceCode = ReadString(reader, "race_code");
+                    result.RaceName = ReadString(reader, "race_name");
+                    result.ConfidCode = ReadString(reader, "confid_code");
+                }, Param("patient_id", szPatientID));
+            if (shRet != RETURN_VALUE_SUCCESS)
+            {
+                return shRet;
+            }
+            patientInfo = result;
+            return (result == null) ? RETURN_VALUE_NOT_FOUND : RETURN_VALUE_SUCCESS;
+        }
+
+        /// <summary>
         /// 查询病人的历次就诊,按就诊时间先后排列
         /// </summary>
         public static short GetPatVisitList(string szPatientID, out List<VisitInfo> lstVisitInfos)

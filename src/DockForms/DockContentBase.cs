@@ -82,6 +82,16 @@ namespace JalleRix.MedDoc.DockForms
         private MedDocCtrl m_MedDocCtrl;
 
         /// <summary>
+        /// 标签页副标题,作为标签页的提示文字显示
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        public virtual string TabSubhead
+        {
+            get { return this.ToolTipText; }
+            set { this.ToolTipText = value; }
+        }
+
+        /// <summary>
         /// 在窗口内被隐藏下,窗口相关事件是否起效
         /// </summary>
         private bool m_bEventEnabledOnHidden = false;

@@ -400,7 +400,7 @@ namespace JalleRix.PadWrapper
             }
             else
             {
-                this.m_rtb.Rtf = this.m_szEofRtf;
+                SetRtf(this.m_rtb, this.m_szEofRtf);
                 this.m_szEofRtf = null;
                 this.m_rtb.ReadOnly = this.m_bReadonly || !this.m_bShowTrace;
             }
@@ -511,7 +511,9 @@ namespace JalleRix.PadWrapper
             string szLine = szText.Substring(nHead, nLineEnd - nHead);
             string szNew = Regex.Replace(szLine, " " + szName + "=[^ \\]]*", string.Empty);
             szNew = szNew.Substring(0, szNew.Length - 1) + " " + szName + "=" + szValue.Replace(" ", string.Empty) + "]";
+            int nCaret = this.m_rtb.SelectionStart;
             this.ReplaceRange(nHead, nLineEnd - nHead, szNew);
+            this.m_rtb.Select(nCaret > nLineEnd ? nCaret + szNew.Length - szLine.Length : nCaret, 0);
             return 0;
         }
 

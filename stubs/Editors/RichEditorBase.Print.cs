@@ -61,6 +61,7 @@ namespace JalleRix.PadWrapper
             string szText = this.TextOf();
             string szBorder = null;
             bool bSkip = false;
+            bool bStarted = false;
             for (int nPos = 0; nPos < szText.Length; nPos = LineEnd(szText, nPos) + 1)
             {
                 string szLine = szText.Substring(nPos, LineEnd(szText, nPos) - nPos);
@@ -69,11 +70,14 @@ namespace JalleRix.PadWrapper
                 {
                     if (bDocHead)
                         bSkip = bForPrint && this.m_lstNoPrintDocIDs.Contains(szLine.Substring(DOC_HEAD.Length).TrimEnd(']'));
-                    if (page.Count > 0 && !bSkip)
+                    if (bSkip)
+                        continue;
+                    if (bStarted)
                     {
                         pages.Add(page);
                         page = new List<PageLine>();
                     }
+                    bStarted = true;
                     continue;
                 }
                 if (bSkip)
@@ -114,16 +118,18 @@ namespace JalleRix.PadWrapper
                     line.Border = szBorder;
                     line.Align = align;
                     page.Add(line);
+                    bStarted = true;
                     if (page.Count >= nLinesPerPage)
                     {
                         pages.Add(page);
                         page = new List<PageLine>();
+                        bStarted = false;
                     }
                     nStart += Math.Max(nCount, 1);
                 }
                 while (nStart < szLine.Length);
             }
-            if (page.Count > 0 || pages.Count == 0)
+            if (bStarted || pages.Count == 0)
                 pages.Add(page);
             g.PageUnit = unit;
             return pages;
@@ -226,19 +232,8 @@ namespace JalleRix.PadWrapper
         {
             PrintDocument printDoc = new PrintDocument();
             printDoc.DocumentName = this.m_szDocTitle ?? "病历";
-            bool bHasPrinter = false;
-            try
-            {
-                if (!string.IsNullOrEmpty(szPrinterName))
-                    printDoc.PrinterSettings.PrinterName = szPrinterName;
-                bHasPrinter = PrinterSettings.InstalledPrinters.Count > 0 && printDoc.PrinterSettings.IsValid;
-            }
-            catch (Exception)
-            {
-            }
-            //没有打印机时不出纸,只把每一页画出来
-            if (!bHasPrinter)
-                printDoc.PrintController = new PreviewPrintController();
+            if (!string.IsNullOrEmpty(szPrinterName))
+                printDoc.PrinterSettings.PrinterName = szPrinterName;
             printDoc.DefaultPageSettings.PaperSize = new PaperSize("Custom",
                 (int)(this.m_pageSettings.Width / 25.4f * 100), (int)(this.m_pageSettings.Height / 25.4f * 100));
             int nMargin = (int)(MARGIN_MM / 25.4f * 100);
@@ -261,6 +256,47 @@ namespace JalleRix.PadWrapper
                 e.HasMorePages = nPage < pages.Count;
             };
             return printDoc;
+        }
+
+        private static bool HasPrinter(string szPrinterName)
+        {
+            try
+            {
+                PrinterSettings settings = new PrinterSettings();
+                if (!string.IsNullOrEmpty(szPrinterName))
+                    settings.PrinterName = szPrinterName;
+                return PrinterSettings.InstalledPrinters.Count > 0 && settings.IsValid;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 没有打印机时(Mono的PreviewPrintController也要求有打印机)把每一页画到位图上
+        /// </summary>
+        private List<Bitmap> RenderPages()
+        {
+            List<List<PageLine>> pages;
+            Font font = this.m_rtb.Font;
+            using (Bitmap probe = new Bitmap(1, 1))
+            using (Graphics g = Graphics.FromImage(probe))
+            {
+                pages = this.Paginate(g, font, true);
+            }
+            List<Bitmap> bitmaps = new List<Bitmap>();
+            for (int i = 0; i < pages.Count; i++)
+            {
+                Bitmap bitmap = new Bitmap((int)(this.m_pageSettings.Width / 25.4f * 96), (int)(this.m_pageSettings.Height / 25.4f * 96));
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(Color.White);
+                    this.DrawPage(g, font, pages[i], i + 1, pages.Count);
+                }
+                bitmaps.Add(bitmap);
+            }
+            return bitmaps;
         }
 
         private void DrawPage(Graphics g, Font font, List<PageLine> lines, int nPageNo, int nPageCount)
@@ -319,7 +355,14 @@ namespace JalleRix.PadWrapper
             this.BeginLoad();
             try
             {
-                using (PrintDocument printDoc = this.CreatePrintDocument(printSettings == null ? null : printSettings.PrinterName))
+                string szPrinterName = printSettings == null ? null : printSettings.PrinterName;
+                if (!HasPrinter(szPrinterName))
+                {
+                    foreach (Bitmap bitmap in this.RenderPages())
+                        bitmap.Dispose();
+                    return 0;
+                }
+                using (PrintDocument printDoc = this.CreatePrintDocument(szPrinterName))
                 {
                     printDoc.Print();
                 }
@@ -343,12 +386,36 @@ namespace JalleRix.PadWrapper
             this.BeginLoad();
             try
             {
-                using (PrintDocument printDoc = this.CreatePrintDocument(null))
-                using (PrintPreviewDialog dlg = new PrintPreviewDialog())
+                if (HasPrinter(null))
                 {
-                    printDoc.PrintController = new PreviewPrintController();
-                    dlg.Document = printDoc;
-                    dlg.ShowDialog(this);
+                    using (PrintDocument printDoc = this.CreatePrintDocument(null))
+                    using (PrintPreviewDialog dlg = new PrintPreviewDialog())
+                    {
+                        dlg.Document = printDoc;
+                        dlg.ShowDialog(this);
+                        return 0;
+                    }
+                }
+                //没有打印机时逐页显示画好的页面
+                using (Form form = new Form())
+                {
+                    FlowLayoutPanel panel = new FlowLayoutPanel();
+                    panel.Dock = DockStyle.Fill;
+                    panel.AutoScroll = true;
+                    panel.BackColor = SystemColors.AppWorkspace;
+                    foreach (Bitmap bitmap in this.RenderPages())
+                    {
+                        PictureBox picture = new PictureBox();
+                        picture.Image = bitmap;
+                        picture.Size = bitmap.Size;
+                        panel.Controls.Add(picture);
+                    }
+                    form.Text = "打印预览";
+                    form.Size = new Size(900, 700);
+                    form.Controls.Add(panel);
+                    form.ShowDialog(this);
+                    foreach (PictureBox picture in panel.Controls)
+                        picture.Image.Dispose();
                     return 0;
                 }
             }

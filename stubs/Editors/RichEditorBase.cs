@@ -44,6 +44,7 @@ namespace JalleRix.PadWrapper
         private string m_szDocTitle;
         private string m_szAuthorID;
         private string m_szLastRtf = string.Empty;
+        private int m_nLastLength;
         private readonly List<string> m_lstUndo = new List<string>();
         private readonly List<string> m_lstRedo = new List<string>();
         private Color m_elementTagColor = Color.Empty;
@@ -125,12 +126,12 @@ namespace JalleRix.PadWrapper
                 {
                     //隐藏痕迹时显示接受修订后的文本,恢复显示前不可编辑
                     this.m_szTracedRtf = this.GetRangeRtf(0, this.m_rtb.TextLength);
-                    this.m_rtb.Rtf = this.AcceptTrace(this.m_szTracedRtf);
+                    SetRtf(this.m_rtb, this.AcceptTrace(this.m_szTracedRtf));
                     this.m_rtb.ReadOnly = true;
                 }
                 else if (this.m_szTracedRtf != null)
                 {
-                    this.m_rtb.Rtf = this.m_szTracedRtf;
+                    SetRtf(this.m_rtb, this.m_szTracedRtf);
                     this.m_szTracedRtf = null;
                     this.m_rtb.ReadOnly = this.m_bReadonly;
                 }
@@ -220,7 +221,7 @@ namespace JalleRix.PadWrapper
                 }
                 this.m_rtb.Select(this.m_rtb.TextLength, 0);
                 if (szRtf != null)
-                    this.m_rtb.SelectedRtf = szRtf;
+                    InsertRtf(this.m_rtb, szRtf);
                 else if (szText != null)
                     this.m_rtb.SelectedText = szText.Replace("\r\n", "\n");
                 this.m_rtb.Select(0, 0);
@@ -420,8 +421,6 @@ namespace JalleRix.PadWrapper
             string szHead = (szText.Length > 0 && !szText.EndsWith("\n") ? "\n" : string.Empty) + DOC_HEAD + szDocID + "]\n";
             this.m_rtb.Select(this.m_rtb.TextLength, 0);
             this.m_rtb.SelectedText = szHead;
-            if (byteData == null)
-                this.m_rtb.SelectedText = PAGE_MARK + "\n";
             this.EndLoad();
             if (!bNeedPrint && !this.m_lstNoPrintDocIDs.Contains(szDocID))
                 this.m_lstNoPrintDocIDs.Add(szDocID);
@@ -518,6 +517,7 @@ namespace JalleRix.PadWrapper
             this.m_lstUndo.Clear();
             this.m_lstRedo.Clear();
             this.m_szLastRtf = this.SnapshotRtf();
+            this.m_nLastLength = this.m_rtb.TextLength;
             this.m_bModified = false;
             this.RaiseDocumentChanged();
             this.SyncSplitView();
@@ -530,6 +530,20 @@ namespace JalleRix.PadWrapper
         {
             if (this.m_nSuspend > 0)
                 return;
+            //留痕编辑时新插入的文字(插入点之前)带插入痕迹
+            int nAdded = this.m_rtb.TextLength - this.m_nLastLength;
+            this.m_nLastLength = this.m_rtb.TextLength;
+            int nCaret = this.m_rtb.SelectionStart;
+            if (this.m_bEditTrace && !this.m_rtb.ReadOnly && nAdded > 0 && nCaret >= nAdded)
+            {
+                this.BeginLoad();
+                this.m_rtb.Select(nCaret - nAdded, nAdded);
+                Font font = this.SelectionFont();
+                this.m_rtb.SelectionFont = new Font(font, (font.Style | FontStyle.Underline) & ~FontStyle.Strikeout);
+                this.m_rtb.SelectionColor = TRACE_INSERT_COLOR;
+                this.m_rtb.Select(nCaret, 0);
+                this.EndLoad();
+            }
             string szRtf = this.SnapshotRtf();
             if (szRtf == this.m_szLastRtf)
                 return;
@@ -571,16 +585,6 @@ namespace JalleRix.PadWrapper
         {
             if (this.m_nSuspend > 0)
                 return;
-            //留痕编辑时新输入的文字带插入痕迹
-            if (this.m_bEditTrace && !this.m_rtb.ReadOnly && this.m_rtb.SelectionLength == 0)
-            {
-                this.m_nSuspend++;
-                this.m_rtb.SelectionColor = TRACE_INSERT_COLOR;
-                Font font = this.SelectionFont();
-                if (!font.Underline)
-                    this.m_rtb.SelectionFont = new Font(font, font.Style | FontStyle.Underline);
-                this.m_nSuspend--;
-            }
             this.RaiseStyleChanged();
         }
 
@@ -656,10 +660,12 @@ namespace JalleRix.PadWrapper
             int nCaret = this.m_rtb.SelectionStart;
             lstTo.Add(this.m_szLastRtf);
             this.m_szLastRtf = lstFrom[lstFrom.Count - 1];
+            this.m_nLastLength = -1;
             lstFrom.RemoveAt(lstFrom.Count - 1);
             this.BeginLoad();
-            this.m_rtb.Rtf = this.m_szLastRtf;
+            SetRtf(this.m_rtb, this.m_szLastRtf);
             this.m_rtb.Select(Math.Min(nCaret, this.m_rtb.TextLength), 0);
+            this.m_nLastLength = this.m_rtb.TextLength;
             this.EndLoad();
             this.m_bModified = true;
             this.RaiseDocumentChanged();
@@ -728,7 +734,7 @@ namespace JalleRix.PadWrapper
                 if (data == null)
                     return 1;
                 if (bWithFormat && data.GetDataPresent(DataFormats.Rtf))
-                    this.m_rtb.SelectedRtf = (string)data.GetData(DataFormats.Rtf);
+                    InsertRtf(this.m_rtb, (string)data.GetData(DataFormats.Rtf));
                 else if (data.GetDataPresent(DataFormats.UnicodeText) || data.GetDataPresent(DataFormats.Text))
                     this.InsertString(Clipboard.GetText());
                 else
@@ -742,7 +748,7 @@ namespace JalleRix.PadWrapper
             }
         }
 
-        public new short SelectAll()
+        public short SelectAll()
         {
             this.m_rtb.SelectAll();
             return 0;
@@ -815,7 +821,7 @@ namespace JalleRix.PadWrapper
         private void SyncSplitView()
         {
             if (this.m_rtbSplit != null)
-                this.m_rtbSplit.Rtf = this.m_szLastRtf;
+                SetRtf(this.m_rtbSplit, this.m_szLastRtf);
         }
         #endregion
 
@@ -1075,7 +1081,7 @@ namespace JalleRix.PadWrapper
         {
             using (RichTextBox rtb = new RichTextBox())
             {
-                rtb.Rtf = szRtf;
+                SetRtf(rtb, szRtf);
                 for (int i = rtb.TextLength - 1; i >= 0; i--)
                 {
                     rtb.Select(i, 1);

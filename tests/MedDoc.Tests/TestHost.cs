@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using JalleRix.DataLayer;
+using JalleRix.MedDoc;
+using JalleRix.MedDoc.SysCache;
+using JalleRix.MedDoc.Utility;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MedDoc.Tests
+{
+    /// <summary>
+    /// Runs a MedDocCtrl in a form on one UI thread, begun behind the licence check as DESIGN.md says: the user,
+    /// patient and visit go into SystemParam.Instance and the one-time set-up of SetSysBaseInfo runs. Modal
+    /// dialogs and message boxes are answered from a queue, and their texts are kept for the tests to read.
+    /// </summary>
+    internal static class TestHost
+    {
+        private static Form s_form;
+        private static MedDocCtrl s_ctrl;
+        private static readonly Queue<Func<Form, DialogResult>> s_answers = new Queue<Func<Form, DialogResult>>();
+        public static readonly List<string> Messages = new List<string>();
+
+        public static MedDocCtrl Ctrl { get { Start(); return s_ctrl; } }
+
+        /// <summary>Runs the action on the UI thread and rethrows what it threw.</summary>
+        public static void Run(Action action)
+        {
+            Start();
+            Exception error = null;
+            s_form.Invoke((MethodInvoker)delegate
+            {
+                try { action(); }
+                catch (Exception ex) { error = ex; }
+            });
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        public static T Run<T>(Func<T> func)
+        {
+            T result = default(T);
+            Run(() => { result = func(); });
+            return result;
+        }
+
+        /// <summary>Queues the answer to the next modal dialog; unqueued dialogs are answered with Cancel.</summary>
+        public static void Answer(DialogResult result) { Answer(f => result); }
+
+        public static void Answer(Func<Form, DialogResult> answer)
+        {
+            lock (s_answers) s_answers.Enqueue(answer);
+        }
+
+        /// <summary>Logs the user, patient and visit in behind the licence check.</summary>
+        public static void Login(string szUserID = "D001", string szPatientID = "P001", string szVisitID = "2")
+        {
+            Run(() =>
+            {
+                s_ctrl.CloseAllDocuments();
+                bool bFirst = SystemParam.Instance.UserInfo == null;
+                UserInfo userInfo = null;
+                PatientInfo patientInfo = null;
+                List<VisitInfo> visits = null;
+                DataAccess.GetUserInfo(szUserID, ref userInfo);
+                DataAccess.GetPatientInfo(szPatientID, ref patientInfo);
+                DataAccess.GetPatVisitList(szPatientID, out visits);
+                SystemParam.Instance.UserInfo = userInfo;
+                SystemParam.Instance.PatientInfo = patientInfo;
+                SystemParam.Instance.VisitInfo = visits.First(v => v.ID == szVisitID);
+                s_ctrl.Enabled = true;
+                if (bFirst)
+                {
+                    Private<object>(s_ctrl, "dockPanel").GetType().GetMethod("LoadUILayout").Invoke(Private<object>(s_ctrl, "dockPanel"), null);
+                    KeysHelper.Instance.Initialize(s_ctrl);
+                    CopyHelper.Instance.Initialize(s_ctrl);
+                    BugChecker.Instance.Initialize(s_ctrl);
+                    CalcHelper.Instance.Initialize(s_ctrl);
+                    StructBinder.Instance.Initialize(s_ctrl);
+                    XmlDocHelper.Instance.Initialize(s_ctrl);
+                    DocumentCache.Instance.StartAutoCache(s_ctrl);
+                }
+                s_ctrl.GetType().GetMethod("OnSysInfoChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(s_ctrl, new object[] { EventArgs.Empty });
+            });
+        }
+
+        public static T Private<T>(object target, string szName)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(szName, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null) return (T)field.GetValue(target);
+            }
+            throw new MissingFieldException(szName);
+        }
+
+        /// <summary>Lets the UI thread handle its pending messages.</summary>
+        public static void Pump()
+        {
+            Run(() => { for (int i = 0; i < 5; i++) Application.DoEvents(); });
+        }
+
+        private static void Start()
+        {
+            if (s_form != null) return;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                s_form = new Form { Width = 1200, Height = 800 };
+                s_ctrl = new MedDocCtrl { Dock = DockStyle.Fill };
+                s_form.Controls.Add(s_ctrl);
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) => AnswerDialogs();
+                timer.Start();
+                s_form.Shown += (s, e) => ready.Set();
+                Application.Run(s_form);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            ready.WaitOne();
+        }
+
+        private static void AnswerDialogs()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (form == s_form || !form.Modal || !form.Visible) continue;
+                Messages.Add(form.Text + ": " + string.Join(" ", AllTexts(form)));
+                Func<Form, DialogResult> answer = null;
+                lock (s_answers) if (s_answers.Count > 0) answer = s_answers.Dequeue();
+                form.DialogResult = answer == null ? DialogResult.Cancel : answer(form);
+            }
+        }
+
+        private static IEnumerable<string> AllTexts(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                if (!string.IsNullOrEmpty(child.Text)) yield return child.Text;
+                foreach (string text in AllTexts(child)) yield return text;
+            }
+        }
+    }
+}
