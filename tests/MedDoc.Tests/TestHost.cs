@@ -141,6 +141,8 @@ namespace MedDoc.Tests
 
         private static IEnumerable<string> AllTexts(Control control)
         {
+            FieldInfo boxText = control.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (boxText != null) yield return (string)boxText.GetValue(control);
             foreach (Control child in control.Controls)
             {
                 if (!string.IsNullOrEmpty(child.Text)) yield return child.Text;
