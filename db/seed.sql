@@ -9,9 +9,10 @@ INSERT INTO users (user_id, user_name, dept_code, user_role, user_power) VALUES
     ('D001', '张医生', '0301', 'Doctor', 'Modify'),
     ('D002', '李医生', '0301', 'Doctor', 'Modify'),
     ('D003', '赵医生', '0302', 'Doctor', 'Modify'),
-    ('N001', '陈护士', '0301', 'Nurse', 'Modify');
+    ('N001', '陈护士', '0301', 'Nurse', 'Modify'),
+    ('S001', '孙实习', '0301', 'Doctor', 'Modify');
 
--- D001 holds every right; the others the everyday ones (no archive, rollback, edit all,
+-- D001 holds every right; S001 none; the others the everyday ones (no archive, rollback, edit all,
 -- department templates or element/picture library management).
 INSERT INTO user_rights (user_id, right_code)
 SELECT 'D001', r FROM unnest(ARRAY['JalleRixtem', 'CreateDocument', 'OpenDocument', 'OpenHistoryDocument',

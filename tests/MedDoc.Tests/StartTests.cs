@@ -7,25 +7,43 @@ namespace MedDoc.Tests
 {
     public class StartTests
     {
-        [Fact]
-        public void Job01_StartAndLogin_RefusedByLicence()
+        private static short SetSysBaseInfo(string szUserID, string szPatientID, string szVisitID)
         {
             TestHost.Messages.Clear();
-            short nRet = TestHost.Run(() =>
+            return TestHost.Run(() =>
             {
                 UserInfo userInfo = null;
                 PatientInfo patientInfo = null;
                 List<VisitInfo> visits = null;
-                DataAccess.GetUserInfo("D001", ref userInfo);
-                DataAccess.GetPatientInfo("P001", ref patientInfo);
-                DataAccess.GetPatVisitList("P001", out visits);
+                DataAccess.GetUserInfo(szUserID, ref userInfo);
+                DataAccess.GetPatientInfo(szPatientID, ref patientInfo);
+                DataAccess.GetPatVisitList(szPatientID, out visits);
                 SystemParam.Instance.UserInfo = null;
-                return TestHost.Ctrl.SetSysBaseInfo(userInfo, patientInfo, visits.First(v => v.ID == "2"));
+                return TestHost.Ctrl.SetSysBaseInfo(userInfo, patientInfo,
+                    visits == null ? null : visits.FirstOrDefault(v => v.ID == szVisitID));
             });
-            Assert.Equal(1, nRet);
+        }
+
+        [Fact]
+        public void Job01_StartAndLogin_RefusedByLicence()
+        {
+            Assert.Equal(1, SetSysBaseInfo("D001", "P001", "2"));
             Assert.False(TestHost.Run(() => TestHost.Ctrl.Enabled));
             Assert.Null(SystemParam.Instance.UserInfo);
             Assert.Contains(TestHost.Messages, m => m.Contains("未经授权许可"));
+        }
+
+        [Fact]
+        public void SetSysBaseInfo_RefusesInvalidPatientAndUserWithoutRight()
+        {
+            Assert.Equal(1, SetSysBaseInfo("D001", "NOBODY", "1"));
+            Assert.Single(TestHost.Messages);
+            Assert.DoesNotContain(TestHost.Messages, m => m.Contains("未经授权许可"));
+
+            Assert.Equal(1, SetSysBaseInfo("S001", "P001", "2"));
+            Assert.Contains(TestHost.Messages, m => m.Contains("没有权限使用本系统"));
+            Assert.Null(SystemParam.Instance.UserInfo);
+            Assert.False(TestHost.Run(() => TestHost.Ctrl.Enabled));
         }
     }
 }

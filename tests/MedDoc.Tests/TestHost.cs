@@ -24,6 +24,7 @@ namespace MedDoc.Tests
     {
         private static Form s_form;
         private static MedDocCtrl s_ctrl;
+        private static bool s_bSetUp;
         private static readonly Queue<Func<Form, DialogResult>> s_answers = new Queue<Func<Form, DialogResult>>();
         public static readonly List<string> Messages = new List<string>();
 
@@ -63,7 +64,6 @@ namespace MedDoc.Tests
             Run(() =>
             {
                 s_ctrl.CloseAllDocuments();
-                bool bFirst = SystemParam.Instance.UserInfo == null;
                 UserInfo userInfo = null;
                 PatientInfo patientInfo = null;
                 List<VisitInfo> visits = null;
@@ -74,8 +74,9 @@ namespace MedDoc.Tests
                 SystemParam.Instance.PatientInfo = patientInfo;
                 SystemParam.Instance.VisitInfo = visits.First(v => v.ID == szVisitID);
                 s_ctrl.Enabled = true;
-                if (bFirst)
+                if (!s_bSetUp)
                 {
+                    s_bSetUp = true;
                     Private<object>(s_ctrl, "dockPanel").GetType().GetMethod("LoadUILayout").Invoke(Private<object>(s_ctrl, "dockPanel"), null);
                     KeysHelper.Instance.Initialize(s_ctrl);
                     CopyHelper.Instance.Initialize(s_ctrl);
