@@ -737,6 +737,12 @@ namespace JalleRix.PadWrapper
                     InsertRtf(this.m_rtb, (string)data.GetData(DataFormats.Rtf));
                 else if (data.GetDataPresent(DataFormats.UnicodeText) || data.GetDataPresent(DataFormats.Text))
                     this.InsertString(Clipboard.GetText());
+                else if (data.GetDataPresent(DataFormats.Rtf))
+                    using (RichTextBox rtb = new RichTextBox())
+                    {
+                        SetRtf(rtb, (string)data.GetData(DataFormats.Rtf));
+                        this.InsertString(rtb.Text);
+                    }
                 else
                     return 1;
                 this.PaintElementTags();

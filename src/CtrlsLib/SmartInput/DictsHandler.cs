@@ -155,8 +155,7 @@ namespace JalleRix.CtrlsLib.SmartInput
 
         private static string GetDictsPath()
         {
-            string szPath = Path.GetDirectoryName(typeof(DictsHandler).Assembly.Location);
-            return Path.Combine(szPath, DICTS_FOLDER);
+            return Path.Combine(JalleRix.Common.GlobalMethods.AppMisc.GetWorkingPath(), DICTS_FOLDER);
         }
 
         private string GetUserDictFile(int nDictType)
