@@ -21,7 +21,7 @@ namespace JalleRix.PadWrapper
     /// <summary>
     /// 各文档处理器编辑控件的公共基类
     /// </summary>
-    public abstract partial class RichEditorBase : UserControl, IMedEditor
+    public abstract partial class RichEditorBase : UserControl, IMedEditor, JalleRix.CtrlsLib.SmartInput.ITextEditor
     {
         #region Fields
         private static readonly Color TRACE_INSERT_COLOR = Color.Blue;
@@ -828,6 +828,33 @@ namespace JalleRix.PadWrapper
         {
             if (this.m_rtbSplit != null)
                 SetRtf(this.m_rtbSplit, this.m_szLastRtf);
+        }
+        #endregion
+
+        #region Smart input
+        Control JalleRix.CtrlsLib.SmartInput.ITextEditor.EditorControl
+        {
+            get { return this.m_rtb; }
+        }
+
+        string JalleRix.CtrlsLib.SmartInput.ITextEditor.GetTextBeforeCaret(int nLength)
+        {
+            int nCaret = this.m_rtb.SelectionStart;
+            int nStart = Math.Max(0, nCaret - nLength);
+            return this.TextOf().Substring(nStart, nCaret - nStart);
+        }
+
+        Point JalleRix.CtrlsLib.SmartInput.ITextEditor.GetCaretScreenPos()
+        {
+            Point pt = this.m_rtb.GetPositionFromCharIndex(this.m_rtb.SelectionStart);
+            return this.m_rtb.PointToScreen(new Point(pt.X, pt.Y + this.SelectionFont().Height));
+        }
+
+        void JalleRix.CtrlsLib.SmartInput.ITextEditor.ReplaceTextBeforeCaret(int nLength, string szText)
+        {
+            int nCaret = this.m_rtb.SelectionStart;
+            int nStart = Math.Max(0, nCaret - nLength);
+            this.ReplaceRange(nStart, nCaret - nStart, szText);
         }
         #endregion
 

@@ -127,6 +127,15 @@ namespace MedDoc.Tests
                 Assert.True(Click("menuEdit", "mnuPaste"));
                 Assert.StartsWith("继续抗感染治疗。日常病程记录", Text());
                 Assert.True(TestHost.Ctrl.ActiveDocument.MedEditor.IsModified);
+
+                // The context menu of a right click in the record pastes too.
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Rtb(), new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
+                ToolStripItem popupPaste = TestHost.Private<ToolStripItem>(TestHost.Ctrl.DocumentContextMenu, "mnuPaste");
+                Assert.True(TestHost.Ctrl.DocumentContextMenu.Visible && popupPaste.Enabled);
+                TestHost.Ctrl.DocumentContextMenu.Close();
+                popupPaste.PerformClick();
+                Assert.StartsWith("继续抗感染治疗。继续抗感染治疗。日常病程记录", Text());
             });
         }
 
@@ -330,5 +339,6 @@ namespace MedDoc.Tests
                 Assert.DoesNotContain("[/table]", Text());
             });
         }
+
     }
 }
