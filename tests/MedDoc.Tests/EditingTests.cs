@@ -22,8 +22,11 @@ namespace MedDoc.Tests
         {
             TestHost.Run(() =>
             {
-                foreach (object content in TestHost.Ctrl.Documents)
-                    TestHost.Ctrl.CloseDocument(content as IDocumentForm, false, true);
+                foreach (WeifenLuo.WinFormsUI.Docking.IDockContent content in TestHost.Ctrl.Documents)
+                {
+                    if (content is IDocumentForm) TestHost.Ctrl.CloseDocument((IDocumentForm)content, false, true);
+                    else content.DockHandler.Close();   // the start page
+                }
             });
             TestHost.Login(szUser, szPatient, szVisit);
             TestHost.Messages.Clear();

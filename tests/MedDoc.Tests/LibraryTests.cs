@@ -22,8 +22,11 @@ namespace MedDoc.Tests
         {
             TestHost.Run(() =>
             {
-                foreach (object content in TestHost.Ctrl.Documents)
-                    TestHost.Ctrl.CloseDocument(content as IDocumentForm, false, true);
+                foreach (WeifenLuo.WinFormsUI.Docking.IDockContent content in TestHost.Ctrl.Documents)
+                {
+                    if (content is IDocumentForm) TestHost.Ctrl.CloseDocument((IDocumentForm)content, false, true);
+                    else content.DockHandler.Close();   // the start page
+                }
             });
             TestHost.Login();
             TestHost.Messages.Clear();
@@ -111,6 +114,111 @@ namespace MedDoc.Tests
             string szFile = Directory.GetFiles(Path.Combine(GlobalMethods.AppMisc.GetWorkingPath(), "Dicts"), "UserDict_0_*.txt").Single();
             Assert.Contains("W" + szDigits + "BP120/80（坐位）：正", File.ReadAllLines(szFile));
             Assert.DoesNotContain(TestHost.Messages, m => m.Contains("失败"));
+        }
+
+        [Fact]
+        public void StartPage_TabSwitchingAndTreeSelection()
+        {
+            Begin();
+            TestHost.Run(() => TestHost.Ctrl.ShowStartPageForm());
+            TestHost.Pump();
+            TestHost.Run(() =>
+            {
+                object page = TestHost.Private<object>(TestHost.Ctrl, "m_StartPageForm");
+                TabPanel tabs = TestHost.Private<TabPanel>(page, "m_TabPanel");
+                VirtualTree tree = TestHost.Private<VirtualTree>(page, "m_VirtualTree");
+
+                // Tabs: a click on another tab makes it active and raises Selected once; the active tab raises nothing.
+                Assert.Equal(new[] { "入院记录", "病程记录", "出院记录" }, tabs.TabButtons.Select(t => t.Text).ToArray());
+                Assert.Same(tabs.TabButtons[0], tabs.ActiveTab);
+                List<string> selected = new List<string>();
+                tabs.Selected += (sender, e) => selected.Add(e.TabButton.Text);
+                Raise(tabs.TabButtons[1], "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0));
+                Raise(tabs.TabButtons[1], "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0));
+                Raise(tabs.TabButtons[2], "OnMouseClick", new MouseEventArgs(MouseButtons.Right, 1, 2, 2, 0));
+                Assert.Same(tabs.TabButtons[1], tabs.ActiveTab);
+                Assert.Equal(new[] { "病程记录" }, selected.ToArray());
+
+                // Tree: a click selects the node under the mouse, arrow keys move, fold and go to the parent.
+                VirtualNode group = tree.Nodes[0].Nodes.First(n => n.Text == "入院记录");
+                VirtualNode record = group.Nodes[0];
+                int nRowY = tree.ClientRectangle.Top + tree.ColumnHeaderHeight + tree.RowHeight + tree.RowHeight / 2;
+                Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, nRowY, 0));
+                Assert.Same(group, tree.SelectedNode);
+                Raise(tree, "OnKeyDown", new KeyEventArgs(Keys.Down));
+                Assert.Same(record, tree.SelectedNode);
+                Raise(tree, "OnKeyDown", new KeyEventArgs(Keys.Left));
+                Assert.Same(group, tree.SelectedNode);
+                Raise(tree, "OnKeyDown", new KeyEventArgs(Keys.Left));
+                Assert.False(group.IsExpanded);
+                Raise(tree, "OnKeyDown", new KeyEventArgs(Keys.Down));
+                Assert.Same(tree.Nodes[0].Nodes.First(n => n.Text == "病程记录"), tree.SelectedNode);   // folded rows are skipped
+                Raise(tree, "OnKeyDown", new KeyEventArgs(Keys.Up));
+                Raise(tree, "OnKeyDown", new KeyEventArgs(Keys.Right));
+                Assert.True(group.IsExpanded);
+
+                // A double click reports the node and the part hit.
+                VirtualTreeEventArgs args = null;
+                tree.NodeMouseDoubleClick += (sender, e) => args = e;
+                Raise(tree, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 2 + tree.Nodes[0].Level * 16 + 20, nRowY - tree.RowHeight, 0));
+                Assert.Same(tree.Nodes[0], args.Node);
+            });
+        }
+
+        /// <summary>Types the text at the end of the record and returns the words the tip offers.</summary>
+        private static string[] Tip(string szTyped)
+        {
+            TestHost.Run(() =>
+            {
+                Rtb().Select(Rtb().TextLength, 0);
+                TestHost.Ctrl.ActiveDocument.MedEditor.InsertString(szTyped);
+                Raise(Rtb(), "OnKeyPress", new KeyPressEventArgs(szTyped[szTyped.Length - 1]));
+            });
+            TestHost.Pump();
+            return TestHost.Run(() =>
+            {
+                Form tip = TestHost.Private<Form>(SmartInputTip.Instance, "m_tipForm");
+                if (tip == null || !tip.Visible) return new string[0];
+                return TestHost.Private<ListBox>(tip, "m_listBox").Items.Cast<string>().ToArray();
+            });
+        }
+
+        [Fact]
+        public void SmartInput_OffersDictionaryWordsAndTurnsOff()
+        {
+            const string KEY = "SmartInputTip.Enabled";
+            string szOld = SystemConfig.GetConfigData(KEY, "False");
+            Begin();
+            try
+            {
+                SystemConfig.WriteConfigData(KEY, "True");
+                SmartInputTip.Instance.DictsHandler.SystemDictEnabled = true;
+                Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CreateDocument("IP_BCJL_02", "D001_IP_BCJL_02_20240101080100")));
+                // The record's editor takes the tips; Enter takes the first word in place of what was typed.
+                Assert.Equal(new[] { "现病史" }, Tip("\n现病"));
+                TestHost.Run(() => Raise(Rtb(), "OnKeyDown", new KeyEventArgs(Keys.Enter)));
+                Assert.EndsWith("\n现病史", TestHost.Run(() => Rtb().Text.Substring(0, Rtb().SelectionStart)));
+
+                // The setting off: on the next switch of records the system dictionary is left out.
+                SystemConfig.WriteConfigData(KEY, "False");
+                TestHost.Run(() => TestHost.Ctrl.CloseDocument(TestHost.Ctrl.ActiveDocument, false, true));
+                Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CreateDocument("IP_BCJL_02", "D001_IP_BCJL_02_20240101080100")));
+                Assert.Empty(Tip("\n现病"));
+
+                // The user's own words are still offered, unless the tip itself is turned off.
+                string szWord = "既往体健" + (DateTime.Now.Ticks % 1000);
+                Assert.True(SmartInputTip.Instance.DictsHandler.SaveToDictionary(0, new[] { szWord }));
+                string[] words = Tip("\n既往");
+                Assert.Contains(szWord, words);
+                Assert.DoesNotContain("既往史", words);
+                TestHost.Run(() => SmartInputTip.Instance.Enabled = false);
+                Assert.Empty(Tip("\n既往"));
+            }
+            finally
+            {
+                TestHost.Run(() => SmartInputTip.Instance.Enabled = true);
+                SystemConfig.WriteConfigData(KEY, szOld);
+            }
         }
     }
 }
