@@ -98,6 +98,9 @@ namespace JalleRix.MedDoc.Controls
         {
             if (((Control)sender).Visible)
             {
+                // 重新计算ActiveDocument(Mono下仅在此时取文档窗格的当前窗口)
+                this.SuspendLayout(false);
+                this.ResumeLayout(false, false);
                 this.DockPanelSuite_ActiveContentChanged(sender, e);
             }
         }
