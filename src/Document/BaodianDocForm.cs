@@ -805,9 +805,9 @@ namespace JalleRix.MedDoc.Document
         private short CheckOpenCacheDoc()
         {
             m_bFromCache = false;
-            // The cache can be offered only from the read-only state. Returning 1 here skips
+            // The cache can be offered only from browse (Filtered) state. Returning 1 here skips
             // server locking in EditDocument.
-            if (m_document == null || m_document.DocState != DataLayer.DocumentState.ReadOnly)
+            if (m_document == null || m_document.DocState != DataLayer.DocumentState.Filtered)
                 return 1;
             if (MedDocCtrl == null || MedDocCtrl.IsDisposed)
                 return 1;
