@@ -46,6 +46,8 @@ namespace JalleRix.DataLayer
         DOC_BROWSE = DocState_Saved,
         AlreadySign = DocState_Saved,
         保存 = DocState_Saved,
+        /// <summary>宝典文档窗体称浏览(只读)状态为Filtered</summary>
+        Filtered = DocState_Saved,
 
         /// <summary>本人修改,保存时覆盖当前版本</summary>
         DocState_NeedSave = 3,
@@ -68,7 +70,6 @@ namespace JalleRix.DataLayer
         RECHECK_AND_MODIFY = DocState_NeedSaveAnother,
 
         /// <summary>本控件不会产生的状态</summary>
-        Filtered = 10,
         CancelSave = 11,
         Locked = 12,
         DOCSTATE_LOCKED = Locked,
