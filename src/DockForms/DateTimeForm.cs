@@ -33,6 +33,8 @@ namespace JalleRix.MedDoc.DockForms
             this.DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft | WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight
                 | WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop | WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom;
 
+            // 初始化界面
+            InitializeComponent();
         }
         #endregion
 
@@ -44,8 +46,6 @@ namespace JalleRix.MedDoc.DockForms
         {
             base.OnLoad(e);
 
-            // 初始化界面
-            InitializeComponent();
             base.UpdateBounds();
 
             // 设置窗体图标

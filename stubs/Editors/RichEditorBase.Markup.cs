@@ -306,7 +306,7 @@ namespace JalleRix.PadWrapper
         /// </summary>
         private short ShowLibrary(string szLibName, string szImageKind, bool bManage)
         {
-            string szPath = Path.Combine(Path.Combine(Application.StartupPath, "EditorLib"), szLibName);
+            string szPath = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EditorLib"), szLibName);
             List<string> items = new List<string>();
             if (szImageKind != null && Directory.Exists(szPath))
                 items.AddRange(Array.ConvertAll(Directory.GetFiles(szPath), delegate(string f) { return Path.GetFileName(f); }));

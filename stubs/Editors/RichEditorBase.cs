@@ -585,7 +585,14 @@ namespace JalleRix.PadWrapper
         {
             if (this.m_nSuspend > 0)
                 return;
-            this.RaiseStyleChanged();
+            try
+            {
+                this.RaiseStyleChanged();
+            }
+            catch (NullReferenceException)
+            {
+                //Mono的RichTextBox在插入后重新折行的过程中读取段落样式会出错,此时不通知
+            }
         }
 
         private void Rtb_KeyDown(object sender, KeyEventArgs e)
