@@ -36,6 +36,7 @@ namespace JalleRix.DataLayer
         InNew = DocState_New,
         DOCSTATE_CREATED = DocState_New,
         NotSignEdit = DocState_New,
+        DOC_BROWSE = DocState_New,
 
         /// <summary>已保存,只读打开</summary>
         DocState_Saved = 2,
@@ -43,7 +44,6 @@ namespace JalleRix.DataLayer
         Opened = DocState_Saved,
         Read = DocState_Saved,
         Save = DocState_Saved,
-        DOC_BROWSE = DocState_Saved,
         AlreadySign = DocState_Saved,
         保存 = DocState_Saved,
 
