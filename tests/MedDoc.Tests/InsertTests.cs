@@ -55,12 +55,12 @@ namespace MedDoc.Tests
             return TestHost.Private<ToolStripMenuItem>(TestHost.Private<object>(top, "mainMenu"), szMenu);
         }
 
-        /// <summary>Opens the menu as a user does (its items are built and enabled then) and clicks the item.</summary>
+        /// <summary>Opens the menu as a user does (its items are built and enabled then) and clicks the item held in the field.</summary>
         private static void Click(string szMenu, string szItem)
         {
             ToolStripMenuItem menu = MainMenu(szMenu);
             menu.ShowDropDown();
-            ToolStripItem item = menu.DropDownItems[szItem];
+            ToolStripItem item = TestHost.Private<ToolStripItem>(menu, szItem);
             Assert.True(item.Enabled && item.Available, szItem);
             item.PerformClick();
             menu.HideDropDown();
@@ -191,7 +191,7 @@ namespace MedDoc.Tests
                     //serial writing off (seed): the item is hidden
                     ToolStripMenuItem menu = MainMenu("menuInsert");
                     menu.ShowDropDown();
-                    Assert.False(menu.DropDownItems["mnuSplitDocument"].Available);
+                    Assert.False(TestHost.Private<ToolStripItem>(menu, "mnuInsertDocument").Available);
                     menu.HideDropDown();
 
                     SetSerialWriting(true);
@@ -206,7 +206,7 @@ namespace MedDoc.Tests
                             TestHost.Private<Button>(f, "btnInsert").PerformClick();
                             return f.DialogResult;
                         });
-                        Click("menuInsert", "mnuSplitDocument");
+                        Click("menuInsert", "mnuInsertDocument");
                         Assert.Equal(new[] { "首次病程记录", "日常病程记录", "上级医师查房记录" }, types);
                     }
                     finally { SetSerialWriting(false); }
@@ -227,7 +227,7 @@ namespace MedDoc.Tests
                 {
                     Handler(Doc, "medEditor1_CustomPopupMenu", null, EventArgs.Empty);
                     ContextMenuStrip popup = TestHost.Private<ContextMenuStrip>(TestHost.Ctrl, "popupMenu");
-                    popup.Items["mnuInsertUserName"].PerformClick();
+                    TestHost.Private<ToolStripItem>(popup, "mnuInsertUserName").PerformClick();
                     popup.Close();
                     Assert.EndsWith("\n" + SystemParam.Instance.UserInfo.Name, DocText());
                     Assert.Equal(AlignStyle.Right, Doc.MedEditor.ParagraphStyle.AlignStyle);
@@ -279,9 +279,9 @@ namespace MedDoc.Tests
                     Assert.Equal(DocumentState.ReadOnly, Doc.Document.DocState);
                     ToolStripMenuItem menu = MainMenu("menuInsert");
                     menu.ShowDropDown();
-                    Assert.False(menu.DropDownItems["mnuInsertDateTime"].Enabled);
-                    Assert.False(menu.DropDownItems["munInsertICD"].Enabled);
-                    Assert.True(menu.DropDownItems["mnuRefDocument"].Enabled);
+                    Assert.False(TestHost.Private<ToolStripItem>(menu, "mnuInsertDateTime").Enabled);
+                    Assert.False(TestHost.Private<ToolStripItem>(menu, "munInsertICD").Enabled);
+                    Assert.True(TestHost.Private<ToolStripItem>(menu, "mnuRefDocument").Enabled);
                     menu.HideDropDown();
 
                     string szBefore = DocText();
@@ -308,6 +308,11 @@ namespace MedDoc.Tests
                     Click("menuEdit", "mnuStructView");
                     TreeView tree = TestHost.Private<TreeView>(TestHost.Private<object>(TestHost.Ctrl, "m_StructViewForm"), "treeStruct");
                     Assert.Equal(new[] { "病例特点", "拟诊讨论", "诊疗计划" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    //double-clicking a title goes to it
+                    Handler(TestHost.Private<object>(TestHost.Ctrl, "m_StructViewForm"), "treeStruct_NodeMouseDoubleClick", tree,
+                        new TreeNodeMouseClickEventArgs(tree.Nodes[0].Nodes[1], MouseButtons.Left, 2, 0, 0));
+                    Assert.Equal("拟诊讨论", Doc.MedEditor.GetSelectedText());
+                    Doc.MedEditor.SetCursorPos(true);
 
                     //分栏显示病历 toggles
                     Click("menuEdit", "mnuSplitView");
