@@ -591,7 +591,7 @@ namespace JalleRix.PadWrapper
             }
             catch (NullReferenceException)
             {
-                //Mono的RichTextBox在插入后重新折行的过程中读取段落样式会出错,此时不通知
+                //Mono的RichTextBox在第一段折行后读取段落对齐会出错(Document.ParagraphStart越过第1行),此时不通知
             }
         }
 
