@@ -69,7 +69,7 @@ INSERT INTO doc_types (doc_type_id, doc_type_name, host_type_id, is_host_type, a
     is_repeated, need_combin, is_total_page, order_value, templet_data) VALUES
     ('IP_RYJL', '入院记录', '', TRUE, 'IP', 'DOC', FALSE, FALSE, FALSE, 10, NULL),
     ('IP_RYJL_01', '入院记录', 'IP_RYJL', FALSE, 'IP', 'DOC', FALSE, FALSE, TRUE, 11,
-     convert_to(E'入院记录\n主诉：\n现病史：\n既往史：\n体格检查：\n初步诊断：\n', 'UTF8')),
+     convert_to(E'入院记录\n姓名：[姓名:]  性别：[性别:]  年龄：[年龄:]\n主诉：[主诉:]\n现病史：\n既往史：\n体格检查：\n初步诊断：\n', 'UTF8')),
     ('IP_RYJL_02', '24小时内入出院记录', 'IP_RYJL', FALSE, 'IP', 'DOC', FALSE, FALSE, TRUE, 12, NULL),
     ('IP_BCJL', '病程记录', '', TRUE, 'IP', 'DOC', TRUE, TRUE, FALSE, 20, NULL),
     ('IP_BCJL_01', '首次病程记录', 'IP_BCJL', FALSE, 'IP', 'DOC', FALSE, TRUE, TRUE, 21,
@@ -84,7 +84,7 @@ INSERT INTO doc_types (doc_type_id, doc_type_name, host_type_id, is_host_type, a
     ('IP_SSJL_01', '手术记录', 'IP_SSJL', FALSE, 'IP', 'DOC', TRUE, FALSE, TRUE, 41, NULL),
     ('OP_MZBL', '门诊病历', '', TRUE, 'OP', 'DOC', TRUE, FALSE, FALSE, 50, NULL),
     ('OP_MZBL_01', '门诊初诊病历', 'OP_MZBL', FALSE, 'OP', 'DOC', FALSE, FALSE, FALSE, 51,
-     convert_to(E'门诊病历\n主诉：\n现病史：\n查体：\n诊断：\n处理：\n', 'UTF8')),
+     convert_to(E'门诊病历\n姓名：[姓名:]  性别：[性别:]  年龄：[年龄:]\n主诉：[主诉:]\n现病史：\n查体：\n诊断：\n处理：\n', 'UTF8')),
     ('OP_MZBL_02', '门诊复诊病历', 'OP_MZBL', FALSE, 'OP', 'DOC', TRUE, FALSE, FALSE, 52, NULL),
     ('IP_HLJL', '护理记录', '', TRUE, 'IP', 'NUR', TRUE, TRUE, FALSE, 60, NULL),
     ('IP_HLJL_01', '一般护理记录', 'IP_HLJL', FALSE, 'IP', 'NUR', TRUE, TRUE, FALSE, 61, NULL);
@@ -107,13 +107,13 @@ INSERT INTO templets (templet_id, templet_name, doc_type_id, parent_id, is_folde
      convert_to(E'日常病程记录\n患者今日体温正常，咳嗽减轻，双肺湿啰音减少。继续抗感染治疗。\n', 'UTF8')),
     ('D001_IP_RYJL_01_20240101090000', '内科入院记录', 'IP_RYJL_01', '', FALSE, 'D', 'D001', '张医生',
      '0301', '内科', '2024-01-01 09:00:00', '2024-01-01 09:00:00', 2,
-     convert_to(E'入院记录\n主诉：\n现病史：\n既往史：否认高血压、冠心病史。\n个人史：\n家族史：\n体格检查：T  P  R  BP\n辅助检查：\n初步诊断：\n', 'UTF8')),
+     convert_to(E'入院记录\n姓名：[姓名:]  性别：[性别:]  年龄：[年龄:]\n主诉：[主诉:]\n现病史：\n既往史：否认高血压、冠心病史。\n个人史：\n家族史：\n体格检查：T  P  R  BP\n辅助检查：\n初步诊断：\n', 'UTF8')),
     ('D002_IP_BCJL_01_20240102080000', '首次病程(糖尿病)', 'IP_BCJL_01', '', FALSE, 'D', 'D002', '李医生',
      '0301', '内科', '2024-01-02 08:00:00', '2024-01-02 08:00:00', 2,
      convert_to(E'首次病程记录\n病例特点：多饮、多尿、体重下降。\n拟诊讨论：2型糖尿病诊断明确。\n诊疗计划：控制饮食，监测血糖。\n', 'UTF8')),
     ('D003_IP_RYJL_01_20240103080000', '外科入院记录', 'IP_RYJL_01', '', FALSE, 'H', 'D003', '赵医生',
      '0302', '外科', '2024-01-03 08:00:00', '2024-01-03 08:00:00', 2,
-     convert_to(E'入院记录(外科)\n主诉：\n现病史：\n专科检查：\n初步诊断：\n', 'UTF8'));
+     convert_to(E'入院记录(外科)\n姓名：[姓名:]  性别：[性别:]  年龄：[年龄:]\n主诉：[主诉:]\n现病史：\n专科检查：\n初步诊断：\n', 'UTF8'));
 
 INSERT INTO dept_default_templets (dept_code, doc_type_id, templet_id) VALUES
     ('0301', 'IP_RYJL_01', 'D001_IP_RYJL_01_20240101090000');

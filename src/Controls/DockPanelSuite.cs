@@ -82,11 +82,13 @@ namespace JalleRix.MedDoc.Controls
         {
             base.OnContentAdded(e);
             e.Content.DockHandler.Form.VisibleChanged += new EventHandler(this.Content_VisibleChanged);
+            e.Content.DockHandler.DockStateChanged += new EventHandler(this.Content_DockStateChanged);
         }
 
         protected override void OnContentRemoved(DockContentEventArgs e)
         {
             e.Content.DockHandler.Form.VisibleChanged -= new EventHandler(this.Content_VisibleChanged);
+            e.Content.DockHandler.DockStateChanged -= new EventHandler(this.Content_DockStateChanged);
             base.OnContentRemoved(e);
         }
 
@@ -99,6 +101,20 @@ namespace JalleRix.MedDoc.Controls
             if (((Control)sender).Visible)
             {
                 this.DockPanelSuite_ActiveContentChanged(sender, e);
+            }
+        }
+
+        /// <summary>
+        /// 停靠库3.x显示(Show/Activate)自动隐藏窗口时只在边上留标签而不滑出;
+        /// 窗口由隐藏变为自动隐藏状态时滑出,与程序显示工具窗口的用意一致
+        /// </summary>
+        private void Content_DockStateChanged(object sender, EventArgs e)
+        {
+            DockContentHandler handler = sender as DockContentHandler;
+            if (handler != null && DockHelper.IsDockStateAutoHide(handler.DockState) && !handler.IsHidden
+                && this.ActiveAutoHideContent != handler.Content)
+            {
+                this.ActiveAutoHideContent = handler.Content;
             }
         }
 

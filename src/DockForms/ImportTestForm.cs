@@ -1024,7 +1024,7 @@ namespace JalleRix.MedDoc.DockForms
             if (szMainFormat.IndexOf(TEST_TIME) >= 0)
             {
                 //判断是否只是到日期
-                int h = labTestInfo.ReportTime.Hour, m = labTestInfo.ReportTime.Minute;
+                int h = labTestInfo.RequestTime.Hour, m = labTestInfo.RequestTime.Minute;
                 string strFmt = string.Empty;
                 if (h == 0 && m == 0)
                 {
