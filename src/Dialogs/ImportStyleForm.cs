@@ -261,12 +261,12 @@ namespace JalleRix.MedDoc.Dialogs
         private string GetValueByImportType()
         {
             // Unlisted types, including "NONE", return an empty string. Under "LAB" the heading is
-            // TEST_FIELD_TEXT, although this method is only called on the non-LAB path.
+            // EXAM_FIELD_TEXT, although this method is only called on the non-LAB path.
             string szValue = string.Empty;
             switch (m_szImportType)
             {
                 case "EXAM":
-                    szValue = EXAM_FIELD_TEXT;
+                    szValue = TEST_FIELD_TEXT;
                     break;
                 case "ORDER":
                     szValue = ORDER_FIELD_TEXT;
@@ -275,7 +275,7 @@ namespace JalleRix.MedDoc.Dialogs
                     szValue = RX_FIELD_TEXT;
                     break;
                 case "LAB":
-                    szValue = TEST_FIELD_TEXT;
+                    szValue = EXAM_FIELD_TEXT;
                     break;
                 case "VITAL":
                     szValue = VITAL_FIELD_TEXT;

@@ -80,6 +80,19 @@ namespace MedDoc.Tests
             });
             Assert.Contains("2024-06-02 09:00腹部彩超：轻度脂肪肝。", szText);
 
+            // The exam style editor lists the exam fields under their headings and shows the saved style.
+            string szFields = null, szLoaded = null;
+            TestHost.Answer(f =>
+            {
+                TreeView fields = TestHost.Private<TreeView>(f, "trvBaseInfo");
+                szFields = string.Join("|", fields.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(n.Nodes.Cast<TreeNode>().Select(c => c.Text))));
+                szLoaded = TestHost.Private<RichTextBox>(f, "rchTxtMainFormat").Text;
+                return DialogResult.Cancel;
+            });
+            TestHost.Run(() => TestHost.Private<ToolStripMenuItem>(exams, "mnuStyleDefine").PerformClick());
+            Assert.Equal("基本信息|{检查单号}|{检查时间}|{检查主题}|检查报告|{选中内容}", szFields);
+            Assert.Equal("{检查时间}{检查主题}：{选中内容}", szLoaded);
+
             // Vital signs: the newest day is shown; its blood pressure by name and value.
             Form vitals = ShowFromToolStrip(func, "toolbtnImportVitalSigns", "m_ImportVitalForm");
             szText = TestHost.Run(() =>
