@@ -35,7 +35,7 @@ namespace JalleRix.DataLayer
         NewDoc = DocState_New,
         InNew = DocState_New,
         DOCSTATE_CREATED = DocState_New,
-        NotSignEdit = DocState_New,
+        OwnerEdit = DocState_New,
 
         /// <summary>已保存,只读打开</summary>
         DocState_Saved = 2,
@@ -45,6 +45,7 @@ namespace JalleRix.DataLayer
         Save = DocState_Saved,
         DOC_BROWSE = DocState_Saved,
         AlreadySign = DocState_Saved,
+        Filtered = DocState_Saved,
         保存 = DocState_Saved,
 
         /// <summary>本人修改,保存时覆盖当前版本</summary>
@@ -53,7 +54,7 @@ namespace JalleRix.DataLayer
         Edit = DocState_NeedSave,
         Editing = DocState_NeedSave,
         Normal = DocState_NeedSave,
-        OwnerEdit = DocState_NeedSave,
+        NotSignEdit = DocState_NeedSave,
         DOC_EDIT = DocState_NeedSave,
 
         /// <summary>他人修订,保存时生成新版本</summary>
@@ -68,7 +69,6 @@ namespace JalleRix.DataLayer
         RECHECK_AND_MODIFY = DocState_NeedSaveAnother,
 
         /// <summary>本控件不会产生的状态</summary>
-        Filtered = 10,
         CancelSave = 11,
         Locked = 12,
         DOCSTATE_LOCKED = Locked,
