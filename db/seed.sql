@@ -32,7 +32,7 @@ INSERT INTO system_options (option_name, option_value) VALUES
     ('DefaultFontName', '宋体'),
     ('DefaultFontSize', '10.5'),
     ('DefaultLineSpace', '1'),
-    ('DisplayEditHistory', 'false'),
+    ('DisplayEditHistory', 'true'),
     ('DocTimeFormat', 'yyyy-MM-dd HH:mm'),
     ('EditTraceEnabled', 'true'),
     ('NeedCheckTemplet', 'false'),

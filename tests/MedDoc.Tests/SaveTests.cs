@@ -165,7 +165,16 @@ namespace MedDoc.Tests
                 Assert.True(WaitFtpFile(szDocID2, "xml", true));
                 Assert.True(WaitFtpFile(szDocID1, "xml", false));
 
-                // trace view and the revision history
+                // trace view and the revision history (追溯修订历史, shown by the seeded hospital option)
+                Assert.True(TestHost.Run(() =>
+                {
+                    ToolStripMenuItem fileMenu = TestHost.Private<ToolStripMenuItem>(TestHost.Private<object>(
+                        TestHost.Private<object>(TestHost.Ctrl, "toolPanelTop"), "mainMenu"), "menuFile");
+                    fileMenu.ShowDropDown();
+                    bool bVisible = TestHost.Private<ToolStripMenuItem>(fileMenu, "mnuVersionScan").Visible;
+                    fileMenu.HideDropDown();
+                    return bVisible;
+                }));
                 bool bTrace = TestHost.Run(() => TestHost.Ctrl.ActiveDocument.MedEditor.ShowTrace);
                 ClickFileMenu("mnuShowTrace");
                 Assert.NotEqual(bTrace, TestHost.Run(() => TestHost.Ctrl.ActiveDocument.MedEditor.ShowTrace));
