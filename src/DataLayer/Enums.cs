@@ -53,7 +53,6 @@ namespace JalleRix.DataLayer
         Edited = DocState_NeedSave,
         Edit = DocState_NeedSave,
         Editing = DocState_NeedSave,
-        Normal = DocState_NeedSave,
         NotSignEdit = DocState_NeedSave,
         DOC_EDIT = DocState_NeedSave,
 
@@ -64,6 +63,7 @@ namespace JalleRix.DataLayer
         Mender = DocState_NeedSaveAnother,
         Updated = DocState_NeedSaveAnother,
         Review = DocState_NeedSaveAnother,
+        Normal = DocState_NeedSaveAnother,
         LocalEdited = DocState_NeedSaveAnother,
         AlreadySignEdit = DocState_NeedSaveAnother,
         RECHECK_AND_MODIFY = DocState_NeedSaveAnother,

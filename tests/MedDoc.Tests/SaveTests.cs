@@ -32,6 +32,20 @@ namespace MedDoc.Tests
             });
         }
 
+        /// <summary>Opens the record's context menu and clicks the named item.</summary>
+        internal static void ClickPopupMenu(string szItem)
+        {
+            TestHost.Run(() =>
+            {
+                ContextMenuStrip popup = TestHost.Ctrl.DocumentContextMenu;
+                popup.Show(TestHost.Ctrl, 10, 10);
+                ToolStripItem item = popup.Items[szItem];
+                Assert.True(item.Enabled && item.Visible, szItem + " is not offered");
+                item.PerformClick();
+                popup.Close();
+            });
+        }
+
         /// <summary>Creates a new record of the type for the logged-in visit and types the text into it.</summary>
         internal static string NewRecord(string szDocTypeID, string szText)
         {
@@ -158,7 +172,7 @@ namespace MedDoc.Tests
                 Assert.Equal("0", DocRow(szDocID1)[0]);
                 ClickFileMenu("mnuEditDoc");
                 TestHost.Run(() => TestHost.Ctrl.ActiveDocument.MedEditor.InsertString("李医生修订。"));
-                ClickFileMenu("mnuSaveDoc");
+                ClickPopupMenu("mnuSaveDocument");
                 Assert.Equal(new[] { "0", "D002" }, new[] { DocRow(szDocID2)[0], DocRow(szDocID2)[3] });
                 Assert.Contains("李医生修订。", DocText(szDocID2));
                 Assert.DoesNotContain("李医生修订。", DocText(szDocID1));
