@@ -35,7 +35,7 @@ namespace JalleRix.DataLayer
         NewDoc = DocState_New,
         InNew = DocState_New,
         DOCSTATE_CREATED = DocState_New,
-        NotSignEdit = DocState_New,
+        OwnerEdit = DocState_New,
         DOC_BROWSE = DocState_New,
 
         /// <summary>已保存,只读打开</summary>
@@ -54,8 +54,7 @@ namespace JalleRix.DataLayer
         Edited = DocState_NeedSave,
         Edit = DocState_NeedSave,
         Editing = DocState_NeedSave,
-        Normal = DocState_NeedSave,
-        OwnerEdit = DocState_NeedSave,
+        NotSignEdit = DocState_NeedSave,
         DOC_EDIT = DocState_NeedSave,
 
         /// <summary>他人修订,保存时生成新版本</summary>
@@ -65,6 +64,7 @@ namespace JalleRix.DataLayer
         Mender = DocState_NeedSaveAnother,
         Updated = DocState_NeedSaveAnother,
         Review = DocState_NeedSaveAnother,
+        Normal = DocState_NeedSaveAnother,
         LocalEdited = DocState_NeedSaveAnother,
         AlreadySignEdit = DocState_NeedSaveAnother,
         RECHECK_AND_MODIFY = DocState_NeedSaveAnother,
