@@ -26,6 +26,7 @@ namespace MedDoc.Tests
         private static MedDocCtrl s_ctrl;
         private static readonly Queue<Func<Form, DialogResult>> s_answers = new Queue<Func<Form, DialogResult>>();
         public static readonly List<string> Messages = new List<string>();
+        private static readonly HashSet<Form> s_leftOpen = new HashSet<Form>();
 
         public static MedDocCtrl Ctrl { get { Start(); return s_ctrl; } }
 
@@ -49,7 +50,8 @@ namespace MedDoc.Tests
             return result;
         }
 
-        /// <summary>Queues the answer to the next modal dialog; unqueued dialogs are answered with Cancel.</summary>
+        /// <summary>Queues the answer to the next modal dialog; unqueued dialogs are answered with Cancel. An answer
+        /// of None leaves the dialog open to the code the answer posted to it (which then closes it itself).</summary>
         public static void Answer(DialogResult result) { Answer(f => result); }
 
         public static void Answer(Func<Form, DialogResult> answer)
@@ -131,11 +133,12 @@ namespace MedDoc.Tests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
-                if (form == s_form || !form.Modal || !form.Visible) continue;
+                if (form == s_form || !form.Modal || !form.Visible || s_leftOpen.Contains(form)) continue;
                 Messages.Add(form.Text + ": " + string.Join(" ", AllTexts(form)));
                 Func<Form, DialogResult> answer = null;
                 lock (s_answers) if (s_answers.Count > 0) answer = s_answers.Dequeue();
-                form.DialogResult = answer == null ? DialogResult.Cancel : answer(form);
+                DialogResult result = answer == null ? DialogResult.Cancel : answer(form);
+                if (result == DialogResult.None) s_leftOpen.Add(form); else form.DialogResult = result;
             }
         }
 
