@@ -98,6 +98,9 @@ namespace JalleRix.MedDoc.Controls
         {
             if (((Control)sender).Visible)
             {
+                // 恢复焦点跟踪时停靠库重新计算活动窗口与活动文档(ActiveDocument)
+                this.SuspendLayout(false);
+                this.ResumeLayout(false, false);
                 this.DockPanelSuite_ActiveContentChanged(sender, e);
             }
         }
