@@ -89,6 +89,9 @@ INSERT INTO doc_types (doc_type_id, doc_type_name, host_type_id, is_host_type, a
     ('IP_HLJL', '护理记录', '', TRUE, 'IP', 'NUR', TRUE, TRUE, FALSE, 60, NULL),
     ('IP_HLJL_01', '一般护理记录', 'IP_HLJL', FALSE, 'IP', 'NUR', TRUE, TRUE, FALSE, 61, NULL);
 
+-- 出院记录 is signed when saved (sign_flag other than NS or '').
+UPDATE doc_types SET sign_flag = 'CA' WHERE doc_type_id = 'IP_CYJL_01';
+
 INSERT INTO dept_doc_types (dept_code, doc_type_id) VALUES
     ('0302', 'IP_SSJL'),
     ('0302', 'IP_SSJL_01');

@@ -59,7 +59,8 @@ SELECT * FROM (VALUES
     ('入院记录', '体格检查', TRUE, 1),
     ('入院记录', '初步诊断', TRUE, 1),
     ('首次病程记录', '病例特点', TRUE, 1),
-    ('首次病程记录', '诊疗计划', TRUE, 1)) AS v
+    ('首次病程记录', '诊疗计划', TRUE, 1),
+    ('手术记录', '手术经过', TRUE, 1)) AS v
 WHERE NOT EXISTS (SELECT 1 FROM qc_rules);
 
 INSERT INTO small_templets (templet_name, templet_text)

@@ -45,6 +45,8 @@ namespace JalleRix.DataLayer
         Save = DocState_Saved,
         DOC_BROWSE = DocState_Saved,
         AlreadySign = DocState_Saved,
+        /// <summary>浏览状态(宝典编辑器窗体以此名判断已保存的只读病历)</summary>
+        Filtered = DocState_Saved,
         保存 = DocState_Saved,
 
         /// <summary>本人修改,保存时覆盖当前版本</summary>
@@ -68,7 +70,6 @@ namespace JalleRix.DataLayer
         RECHECK_AND_MODIFY = DocState_NeedSaveAnother,
 
         /// <summary>本控件不会产生的状态</summary>
-        Filtered = 10,
         CancelSave = 11,
         Locked = 12,
         DOCSTATE_LOCKED = Locked,

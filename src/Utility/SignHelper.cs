@@ -123,7 +123,7 @@ namespace JalleRix.MedDoc.Utility
 
             SmdfParser m_SmdfParser = new SmdfParser();
 
-            return nReturn;
+            return m_SmdfParser.WriteSignData(szSignInfo, ref byteSmdfData);
         }
 
         public short SignDocument(DocumentInfo szDocument, ref string strDocumentData)

@@ -317,6 +317,7 @@ namespace JalleRix.PadWrapper
                 return shRet;
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(szFileName)));
                 File.WriteAllBytes(szFileName, byteData);
                 return 0;
             }

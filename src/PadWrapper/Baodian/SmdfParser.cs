@@ -69,5 +69,32 @@ namespace JalleRix.PadWrapper.Baodian
             signInfo = result;
             return 0;
         }
+
+        /// <summary>
+        /// 把签名信息写入文档数据:在数据末尾的"}"前插入签名组,去掉该组即得到被签名的数据
+        /// </summary>
+        /// <param name="signInfo">签名信息</param>
+        /// <param name="byteSmdfData">被签名的文档数据,返回带签名组的数据</param>
+        /// <returns>0成功,1数据非法</returns>
+        public short WriteSignData(SignInfo signInfo, ref byte[] byteSmdfData)
+        {
+            if (signInfo == null || byteSmdfData == null)
+                return 1;
+            Encoding encoding = Encoding.GetEncoding(28591);
+            string szSmdfData = encoding.GetString(byteSmdfData);
+            int nEnd = szSmdfData.LastIndexOf('}');
+            if (nEnd < 0)
+                return 1;
+            string szGroup = string.Format("{0}UserID={1};UserName={2};SignType={3};SignValue={4};SignTime={5}}}",
+                SIGN_GROUP, Escape(signInfo.UserID), Escape(signInfo.UserName), Escape(signInfo.SignType),
+                Escape(signInfo.SignValue), Escape(signInfo.SignTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
+            byteSmdfData = encoding.GetBytes(szSmdfData.Insert(nEnd, szGroup));
+            return 0;
+        }
+
+        private static string Escape(string szValue)
+        {
+            return Uri.EscapeDataString(szValue ?? string.Empty);
+        }
     }
 }
