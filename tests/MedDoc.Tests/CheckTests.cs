@@ -100,7 +100,7 @@ namespace MedDoc.Tests
         }
 
         [Fact]
-        public void Job14_CheckDocBugs_ListsMissingAndEmptyElements()
+        public void Job14_CheckDocBugs_ListsMissingElement()
         {
             TestHost.Login();
             Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CreateDocument("IP_SSJL_01", null)));
@@ -113,23 +113,33 @@ namespace MedDoc.Tests
         }
 
         [Fact]
-        public void CheckBeforeSave_BlocksEmptyRequiredElementAndSavesCompleteRecord()
+        public void CheckBeforeSave_BlocksDefectsUntilConfirmedAndPassesCompleteRecord()
         {
             TestHost.Login();
             Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CreateDocument("IP_SSJL_01", null)));
             IDocumentForm form = Active;
             SetText(form, "手术记录\n手术经过：\n手术名称：阑尾切除术\n");
 
+            // the save stops at the defect list
             ClickFileMenu("mnuSaveDoc");
             Assert.Equal(new[] { "错误:“手术经过”的内容未填写" }, BugRows());
             Assert.Equal(DocumentState.New, form.Document.DocState);
             Assert.Null(DocData(form.Document.DocID));
 
+            // 我已确认完毕 saves it as it is
+            TestHost.Run(() => TestHost.Private<Button>(TestHost.Private<DocumentBugForm>(BugChecker.Instance, "m_frmDocumentBug"), "btnSave").PerformClick());
+            Assert.Null(BugRows());
+            Assert.Equal(DocumentState.AlreadySign, form.Document.DocState);
+            byte[] byteSaved = DocData(form.Document.DocID);
+            Assert.NotNull(byteSaved);
+
+            // revised into a complete record, it passes the check and is saved
+            ClickFileMenu("mnuEditDoc");
             SetText(form, "手术记录\n手术经过：麻醉满意,手术顺利。\n");
             ClickFileMenu("mnuSaveDoc");
             Assert.Null(BugRows());
             Assert.Equal(DocumentState.AlreadySign, form.Document.DocState);
-            Assert.NotNull(DocData(form.Document.DocID));
+            Assert.NotEqual(byteSaved, DocData(form.Document.DocID));
         }
 
         [Fact]
