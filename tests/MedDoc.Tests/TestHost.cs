@@ -35,12 +35,19 @@ namespace MedDoc.Tests
         public static void Run(Action action)
         {
             Start();
+            if (!s_form.InvokeRequired)
+            {
+                action();
+                return;
+            }
             Exception error = null;
-            s_form.Invoke((MethodInvoker)delegate
+            IAsyncResult result = s_form.BeginInvoke((MethodInvoker)delegate
             {
                 try { action(); }
                 catch (Exception ex) { error = ex; }
             });
+            if (!result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(120)))
+                throw new TimeoutException("UI thread still busy; dialogs: " + string.Join(" | ", Messages));
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
@@ -113,21 +120,31 @@ namespace MedDoc.Tests
         {
             if (s_form != null) return;
             ManualResetEvent ready = new ManualResetEvent(false);
+            Exception error = null;
             Thread thread = new Thread(() =>
             {
-                s_form = new Form { Width = 1200, Height = 800 };
-                s_ctrl = new MedDocCtrl { Dock = DockStyle.Fill };
-                s_form.Controls.Add(s_ctrl);
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (s, e) => AnswerDialogs();
-                timer.Start();
-                s_form.Shown += (s, e) => ready.Set();
-                Application.Run(s_form);
+                try
+                {
+                    s_form = new Form { Width = 1200, Height = 800 };
+                    s_ctrl = new MedDocCtrl { Dock = DockStyle.Fill };
+                    s_form.Controls.Add(s_ctrl);
+                    System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += (s, e) => AnswerDialogs();
+                    timer.Start();
+                    s_form.Shown += (s, e) => ready.Set();
+                    Application.Run(s_form);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                    ready.Set();
+                }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
-            ready.WaitOne();
+            if (!ready.WaitOne(TimeSpan.FromSeconds(60))) throw new TimeoutException("the test form was not shown");
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
         private static void AnswerDialogs()
