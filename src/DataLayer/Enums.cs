@@ -46,7 +46,6 @@ namespace JalleRix.DataLayer
         Save = DocState_Saved,
         AlreadySign = DocState_Saved,
         /// <summary>浏览状态(宝典编辑器窗体以此名判断已保存的只读病历)</summary>
-        Filtered = DocState_Saved,
         保存 = DocState_Saved,
         /// <summary>宝典文档窗体称浏览(只读)状态为Filtered</summary>
         Filtered = DocState_Saved,
