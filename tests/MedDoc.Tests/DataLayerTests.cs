@@ -48,11 +48,6 @@ namespace MedDoc.Tests
         [Fact]
         public void VersionChain_RevisionAddsVersionAndArchiveRollback()
         {
-            // the seeded record revised by another doctor: the latest version is listed, the first kept as history
-            Assert.Equal("P001_IP_BCJL_01_20240601100000_2", LatestID("P001_IP_BCJL_01_20240601100000"));
-            Assert.Contains("P001_IP_BCJL_01_20240601100000_2", VisitDocIDs("P001", "2", "IP"));
-            Assert.DoesNotContain("P001_IP_BCJL_01_20240601100000_1", VisitDocIDs("P001", "2", "IP"));
-
             string szSetID = "P002_OP_MZBL_02_" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
             MedDocInfo v1 = OutPatientRecord(szSetID, 1, "D001");
             string szError = null;

@@ -65,8 +65,8 @@ namespace MedDoc.Tests
 
                 // No department default: the type's own system templet.
                 TestHost.Login();
-                Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CreateDocument("IP_CYJL_01", null)));
-                Assert.StartsWith("出院记录\n入院情况：\n诊疗经过：", Text(Active()));
+                Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CreateDocument("IP_BCJL_02", null)));
+                Assert.StartsWith("日常病程记录\n", Text(Active()));
                 Assert.Equal(DocumentState.New, Active().Document.DocState);
 
                 // A type allowed once per visit that already has a record opens that record for revision.

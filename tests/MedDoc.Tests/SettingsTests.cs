@@ -103,6 +103,7 @@ namespace MedDoc.Tests
                 // RefDocumentForm's persist string is not one the control restores
                 Dictionary<string, string> before = TestHost.Run(() =>
                 {
+                    foreach (Form content in Contents(dockPanel).ToList()) content.Dispose();
                     TestHost.Ctrl.ShowFindReplaceForm();
                     TestHost.Ctrl.ShowClipboardForm();
                     TestHost.Ctrl.ShowRefDocumentForm();

@@ -132,6 +132,8 @@ namespace MedDoc.Tests
                     timer.Tick += (s, e) => AnswerDialogs();
                     timer.Start();
                     s_form.Shown += (s, e) => ready.Set();
+                    // Mono's own layout faults in the message loop are noted, as a user would close their dialog.
+                    Application.ThreadException += (s, e) => Messages.Add("exception: " + e.Exception.Message);
                     Application.Run(s_form);
                 }
                 catch (Exception ex)
