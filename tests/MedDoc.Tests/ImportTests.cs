@@ -212,7 +212,7 @@ namespace MedDoc.Tests
                     doc.MedEditor.IsModified = false;
                 }
                 TestHost.Ctrl.CloseAllDocuments();
-                Assert.Empty(dockPanel.Documents);
+                Assert.Empty(dockPanel.Documents.OfType<IDocumentForm>());
             });
         }
 

@@ -70,6 +70,8 @@ namespace MedDoc.Tests
         /// <summary>Logs the user, patient and visit in behind the licence check.</summary>
         public static void Login(string szUserID = "D001", string szPatientID = "P001", string szVisitID = "2")
         {
+            // Record IDs carry the second they are made in: each test starts in a new second.
+            Thread.Sleep(1000 - DateTime.Now.Millisecond);
             Run(() =>
             {
                 s_ctrl.CloseAllDocuments();
