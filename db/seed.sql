@@ -38,7 +38,7 @@ INSERT INTO system_options (option_name, option_value) VALUES
     ('EditTraceEnabled', 'true'),
     ('NeedCheckTemplet', 'false'),
     ('ShowAsRecordTime', 'false'),
-    ('WritingBySerial', 'false'),
+    ('WritingBySerial', 'true'),
     ('BindDateFormat', 'yyyy-MM-dd'),
     ('BindTimeFormat', 'yyyy-MM-dd HH:mm'),
     ('DocEx.SaveAsHtml', 'true'),

@@ -188,28 +188,25 @@ namespace MedDoc.Tests
             {
                 TestHost.Run(() =>
                 {
-                    //serial writing off (seed): the item is hidden
+                    //serial writing off: the item is hidden
+                    SetSerialWriting(false);
                     ToolStripMenuItem menu = MainMenu("menuInsert");
                     menu.ShowDropDown();
                     Assert.False(TestHost.Private<ToolStripItem>(menu, "mnuInsertDocument").Available);
                     menu.HideDropDown();
-
                     SetSerialWriting(true);
-                    try
+
+                    List<string> types = null;
+                    TestHost.Answer(f =>
                     {
-                        List<string> types = null;
-                        TestHost.Answer(f =>
-                        {
-                            TreeView tree = TestHost.Private<TreeView>(f, "treeView1");
-                            types = tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToList();
-                            tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "首次病程记录");
-                            TestHost.Private<Button>(f, "btnInsert").PerformClick();
-                            return f.DialogResult;
-                        });
-                        Click("menuInsert", "mnuInsertDocument");
-                        Assert.Equal(new[] { "首次病程记录", "日常病程记录", "上级医师查房记录" }, types);
-                    }
-                    finally { SetSerialWriting(false); }
+                        TreeView tree = TestHost.Private<TreeView>(f, "treeView1");
+                        types = tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToList();
+                        tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "首次病程记录");
+                        TestHost.Private<Button>(f, "btnInsert").PerformClick();
+                        return f.DialogResult;
+                    });
+                    Click("menuInsert", "mnuInsertDocument");
+                    Assert.Equal(new[] { "首次病程记录", "日常病程记录", "上级医师查房记录" }, types);
                     Assert.Contains("日常病程记录\n", DocText());
                     Assert.Contains("首次病程记录\n病例特点：\n拟诊讨论：\n诊疗计划：", DocText());
                 });

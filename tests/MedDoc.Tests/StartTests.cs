@@ -37,7 +37,7 @@ namespace MedDoc.Tests
         public void SetSysBaseInfo_RefusesInvalidPatientAndUserWithoutRight()
         {
             Assert.Equal(1, SetSysBaseInfo("D001", "NOBODY", "1"));
-            Assert.Single(TestHost.Messages);
+            Assert.Contains(TestHost.Messages, m => m.Contains("病人信息无效"));
             Assert.DoesNotContain(TestHost.Messages, m => m.Contains("未经授权许可"));
 
             Assert.Equal(1, SetSysBaseInfo("S001", "P001", "2"));

@@ -9,6 +9,7 @@ using JalleRix.DataLayer;
 using JalleRix.MedDoc;
 using JalleRix.MedDoc.SysCache;
 using JalleRix.MedDoc.Utility;
+using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -75,6 +76,9 @@ namespace MedDoc.Tests
             Run(() =>
             {
                 s_ctrl.CloseAllDocuments();
+                // the start page too, so each test begins with an empty document pane
+                foreach (IDockContent content in Private<DockPanel>(s_ctrl, "dockPanel").Documents.ToList())
+                    content.DockHandler.Close();
                 UserInfo userInfo = null;
                 PatientInfo patientInfo = null;
                 List<VisitInfo> visits = null;
