@@ -43,7 +43,7 @@ namespace JalleRix.PadWrapper
             get
             {
                 ParagraphStyle paragraphStyle = new ParagraphStyle();
-                switch (this.m_rtb.SelectionAlignment)
+                switch (this.ParagraphAlignment(null))
                 {
                     case HorizontalAlignment.Center: paragraphStyle.AlignStyle = AlignStyle.Center; break;
                     case HorizontalAlignment.Right: paragraphStyle.AlignStyle = AlignStyle.Right; break;
@@ -195,12 +195,35 @@ namespace JalleRix.PadWrapper
         {
             if (this.m_rtb.ReadOnly)
                 return 1;
-            this.m_rtb.SelectionAlignment = alignStyle == AlignStyle.Center ? HorizontalAlignment.Center
-                : (alignStyle == AlignStyle.Right ? HorizontalAlignment.Right : HorizontalAlignment.Left);
+            this.ParagraphAlignment(alignStyle == AlignStyle.Center ? HorizontalAlignment.Center
+                : (alignStyle == AlignStyle.Right ? HorizontalAlignment.Right : HorizontalAlignment.Left));
             this.m_bModified = true;
             this.RaiseDocumentChanged();
             this.RaiseStyleChanged();
             return 0;
+        }
+
+        /// <summary>
+        /// 读取(value为null时)或设置所选段落的对齐,选区从段落开头(按文本中的换行计算)算起:
+        /// Mono的RichTextBox从第一段的折行处查找段落开头会出错(Document.ParagraphStart越过第1行)
+        /// </summary>
+        private HorizontalAlignment ParagraphAlignment(HorizontalAlignment? value)
+        {
+            int nStart = this.m_rtb.SelectionStart, nLength = this.m_rtb.SelectionLength;
+            int nParaStart = nStart == 0 ? 0 : this.m_rtb.Text.LastIndexOf('\n', nStart - 1) + 1;
+            this.m_nSuspend++;
+            try
+            {
+                this.m_rtb.Select(nParaStart, nStart + nLength - nParaStart);
+                if (value.HasValue)
+                    this.m_rtb.SelectionAlignment = value.Value;
+                return this.m_rtb.SelectionAlignment;
+            }
+            finally
+            {
+                this.m_rtb.Select(nStart, nLength);
+                this.m_nSuspend--;
+            }
         }
 
         /// <summary>

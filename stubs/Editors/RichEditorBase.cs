@@ -586,14 +586,7 @@ namespace JalleRix.PadWrapper
         {
             if (this.m_nSuspend > 0)
                 return;
-            try
-            {
-                this.RaiseStyleChanged();
-            }
-            catch (NullReferenceException)
-            {
-                //Mono的RichTextBox在第一段折行后读取段落对齐会出错(Document.ParagraphStart越过第1行),此时不通知
-            }
+            this.RaiseStyleChanged();
         }
 
         private void Rtb_KeyDown(object sender, KeyEventArgs e)

@@ -300,6 +300,27 @@ namespace MedDoc.Tests
         }
 
         [Fact]
+        public void Format_AlignmentInWrappedFirstParagraph()
+        {
+            Begin();
+            NewRecord();
+            TestHost.Run(() =>
+            {
+                // A first paragraph long enough to wrap, the caret at its end (in its wrapped part).
+                Rtb().Select(0, 0);
+                TestHost.Ctrl.ActiveDocument.MedEditor.InsertString(string.Concat(Enumerable.Repeat("患者咳嗽咳痰三天伴发热，", 20)));
+                Rtb().Select(Rtb().Text.IndexOf('\n'), 0);
+                Assert.True(ClickTool("editToolStrip", "toolbtnAlignCenter"));
+                Assert.Equal(JalleRix.PadWrapper.AlignStyle.Center, TestHost.Ctrl.ActiveDocument.MedEditor.ParagraphStyle.AlignStyle);
+                Assert.True(Click("menuFormat", "mnuParaRightAlign"));
+                Rtb().Select(0, 0);
+                Assert.Equal(HorizontalAlignment.Right, Rtb().SelectionAlignment);
+                Rtb().Select(Rtb().TextLength, 0);                // the next paragraphs keep theirs
+                Assert.Equal(HorizontalAlignment.Left, Rtb().SelectionAlignment);
+            });
+        }
+
+        [Fact]
         public void Job12_Tables_InsertEditSelectAlignBorderMergeDelete()
         {
             Begin();
