@@ -38,23 +38,6 @@ namespace JalleRix.MedDoc.Controls
             this.ActiveContentChanged += new EventHandler(this.DockPanelSuite_ActiveContentChanged);
         }
 
-        /// <summary>
-        /// 当前活动的文档窗口.Mono下停靠库不跟踪焦点,基类的ActiveDocument不随激活(Activate)
-        /// 或新显示的文档窗口更新,因此取文档窗格中当前显示的窗口
-        /// </summary>
-        public new IDockContent ActiveDocument
-        {
-            get
-            {
-                DockPane pane = this.ActiveDocumentPane;
-                if (pane == null || pane.IsDisposed || pane.ActiveContent == null)
-                {
-                    return base.ActiveDocument;
-                }
-                return pane.ActiveContent;
-            }
-        }
-
         private string LayoutFile
         {
             get { return Path.Combine(GlobalMethods.AppMisc.GetWorkingPath(), LAYOUT_FILE); }
