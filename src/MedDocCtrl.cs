@@ -2217,6 +2217,7 @@ namespace JalleRix.MedDoc
 
             // If the form itself refuses to close, its code is returned and the window is left
             // open.
+            DocumentInfo document = docuemntForm.Document;
             shResult = docuemntForm.CloseDocument();
             if (shResult != 0)
             {
@@ -2228,6 +2229,10 @@ namespace JalleRix.MedDoc
                 // lookup never return it again.
                 docuemntForm.DockHandler.Close();
                 docuemntForm.DockHandler.Dispose();
+            }
+            if (document != null)
+            {
+                this.OnDocClosed(new DocClosedEventArgs(document.DocID, document.DocTypeID, document.DocTitle));
             }
             this.OnDocStateChanged(EventArgs.Empty);
             return 0;

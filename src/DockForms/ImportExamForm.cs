@@ -360,6 +360,7 @@ namespace JalleRix.MedDoc.DockForms
                                        "   报告时间：" + (examInfo.ReportTime == examInfo.DefaultTime ? "" : examInfo.ReportTime.ToString("yyyy-MM-dd HH:mm"));
 
             this.txtReportDetial.Clear();
+            this.txtReportDetial.Tag = null;
 
             // When no report exists, only the header is shown and no download is attempted.
             if (examInfo.ReportTime == examInfo.DefaultTime)
@@ -381,8 +382,8 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
-            // The import actions and the context menu read the exam from this tag. It is set only
-            // after a report body has been loaded.
+            // The import actions and the context menu read the exam from this tag. It is cleared with
+            // the report text and set again only after a report body has been loaded.
             this.txtReportDetial.Tag = examInfo;
 
             Font fontTitle = new Font("SimSun", 10.5f, FontStyle.Bold);

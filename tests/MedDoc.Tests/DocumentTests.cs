@@ -207,8 +207,11 @@ namespace MedDoc.Tests
                     return Active().Document.DocID;
                 });
                 TestHost.Messages.Clear();
+                List<string> closed = new List<string>();
+                TestHost.Run(() => TestHost.Ctrl.DocClosed += (s, e) => closed.Add(e.DocID));
                 TestHost.Answer(DialogResult.Yes);
                 Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CloseDocument()));
+                Assert.Equal(new[] { szDocID }, closed);
 
                 Assert.Contains(TestHost.Messages, m => m.StartsWith("没有保存的改变"));
                 Assert.Empty(TestHost.Run(() => TestHost.Ctrl.Documents));

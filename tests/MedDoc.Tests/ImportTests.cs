@@ -80,6 +80,17 @@ namespace MedDoc.Tests
             });
             Assert.Contains("2024-06-02 09:00腹部彩超：轻度脂肪肝。", szText);
 
+            // An exam without a report chosen next: its number is shown and nothing of the one before is offered.
+            TestHost.Run(() =>
+            {
+                TreeView tree = TestHost.Private<TreeView>(exams, "treeView1");
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Text.EndsWith("眼底照相"));
+                Invoke(exams, "treeView1_NodeMouseDoubleClick", tree, null);
+                Assert.StartsWith("检查单号：E2406003", TestHost.Private<TextBox>(exams, "txtExamDetails").Text);
+                Invoke(exams, "cmenuExamResult_Opening", null, new CancelEventArgs());
+                Assert.False(TestHost.Private<ToolStripMenuItem>(exams, "mnuImportExamNo").Enabled);
+            });
+
             // The exam style editor lists the exam fields under their headings and shows the saved style.
             string szFields = null, szLoaded = null;
             TestHost.Answer(f =>
