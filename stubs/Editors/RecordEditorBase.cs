@@ -95,7 +95,7 @@ namespace JalleRix.PadWrapper
         /// </summary>
         public short ExportAsXmlData(ref string szXmlData)
         {
-            szXmlData = this.BuildXml("EmrDoc").OuterXml;
+            szXmlData = this.BuildXml("EmrDoc", "DocBody").OuterXml;
             return 0;
         }
     }

@@ -538,7 +538,9 @@ namespace JalleRix.PadWrapper
         {
             return this.EditTable(delegate(int[] t)
             {
+                int nCaret = this.m_rtb.SelectionStart;
                 this.ReplaceRange(LineEnd(this.TextOf(), t[3]) + 1, 0, new string('\t', this.ColumnCount(t[3]) - 1) + "\n");
+                this.m_rtb.Select(nCaret, 0);
                 return 0;
             });
         }

@@ -301,11 +301,13 @@ namespace JalleRix.PadWrapper
 
         private void DrawPage(Graphics g, Font font, List<PageLine> lines, int nPageNo, int nPageCount)
         {
-            g.PageUnit = GraphicsUnit.Point;
-            float fLeft = MmToPoint(MARGIN_MM);
-            float fWidth = MmToPoint(this.m_pageSettings.Width - 2 * MARGIN_MM);
-            float fLineHeight = font.SizeInPoints * 1.2f * Math.Max(this.m_nLineSpace, 100) / 100f;
-            float fTop = MmToPoint(MARGIN_MM);
+            //Mono的libgdiplus以点为单位时不换算文字的位置并把文字裁掉,故以像素为单位画
+            g.PageUnit = GraphicsUnit.Pixel;
+            float fScale = g.DpiY / 72f;
+            float fLeft = MmToPoint(MARGIN_MM) * fScale;
+            float fWidth = MmToPoint(this.m_pageSettings.Width - 2 * MARGIN_MM) * fScale;
+            float fLineHeight = font.SizeInPoints * 1.2f * Math.Max(this.m_nLineSpace, 100) / 100f * fScale;
+            float fTop = MmToPoint(MARGIN_MM) * fScale;
             using (StringFormat format = new StringFormat())
             {
                 if (!string.IsNullOrEmpty(this.PageHeaderText))
@@ -341,7 +343,7 @@ namespace JalleRix.PadWrapper
                 }
                 format.Alignment = StringAlignment.Center;
                 g.DrawString(string.Format("第{0}页/共{1}页", nPageNo, nPageCount), font, Brushes.Black,
-                    new RectangleF(fLeft, MmToPoint(this.m_pageSettings.Height - MARGIN_MM), fWidth, fLineHeight), format);
+                    new RectangleF(fLeft, MmToPoint(this.m_pageSettings.Height - MARGIN_MM) * fScale, fWidth, fLineHeight), format);
             }
         }
 
@@ -527,17 +529,18 @@ namespace JalleRix.PadWrapper
         }
 
         /// <summary>
-        /// 文档的XML:根节点下DocBody,每段一个ParaGraph(ParaPureText为段落纯文本),段中元素为Element节点
+        /// 文档的XML:根节点下的正文节点(没有时为根节点)中每段一个ParaGraph(ParaPureText为段落纯文本),段中元素为Element节点
         /// </summary>
-        protected XmlDocument BuildXml(string szRootName)
+        protected XmlDocument BuildXml(string szRootName, string szBodyName)
         {
             XmlDocument xmlDoc = new XmlDocument();
             XmlElement root = xmlDoc.CreateElement(szRootName);
             root.SetAttribute("DocID", this.m_szDocID ?? string.Empty);
             root.SetAttribute("DocTitle", this.m_szDocTitle ?? string.Empty);
             xmlDoc.AppendChild(root);
-            XmlElement body = xmlDoc.CreateElement("DocBody");
-            root.AppendChild(body);
+            XmlElement body = szBodyName == null ? root : xmlDoc.CreateElement(szBodyName);
+            if (body != root)
+                root.AppendChild(body);
             foreach (string szLine in this.TextOf().Split('\n'))
             {
                 XmlElement para = xmlDoc.CreateElement("ParaGraph");

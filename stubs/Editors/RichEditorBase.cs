@@ -602,6 +602,13 @@ namespace JalleRix.PadWrapper
                 e.SuppressKeyPress = true;
                 return;
             }
+            //Ctrl快捷键交给上级控件:Mono把Ctrl+Enter当作输入键,且在AcceptsTab时去掉Ctrl+O等键的Ctrl
+            if (e.Control && (e.KeyCode == Keys.Return || (e.KeyCode >= Keys.A && e.KeyCode <= Keys.Z)) && this.ProcessDialogKey(e.KeyData))
+            {
+                e.Handled = true;
+                e.SuppressKeyPress = true;
+                return;
+            }
             //留痕编辑时删除的文字只加删除线
             if (this.m_bEditTrace && !this.m_rtb.ReadOnly && (e.KeyCode == Keys.Back || e.KeyCode == Keys.Delete))
             {
@@ -865,7 +872,8 @@ namespace JalleRix.PadWrapper
             if (string.IsNullOrEmpty(szFindText))
                 return 1;
             string szText = this.TextOf();
-            int nIndex = szText.IndexOf(szFindText, this.m_rtb.SelectionStart + this.m_rtb.SelectionLength, StringComparison.CurrentCulture);
+            //Mono的SelectionLength把选区中的每个换行多算一个字符,故用选中文字的长度
+            int nIndex = szText.IndexOf(szFindText, this.m_rtb.SelectionStart + this.m_rtb.SelectedText.Length, StringComparison.CurrentCulture);
             if (nIndex < 0)
                 nIndex = szText.IndexOf(szFindText, StringComparison.CurrentCulture);
             if (nIndex < 0)

@@ -77,7 +77,7 @@ namespace JalleRix.PadWrapper.SyviLor
         {
             try
             {
-                this.BuildXml("CDR").Save(szFileName);
+                this.BuildXml("CDR", null).Save(szFileName);
                 return 0;
             }
             catch (System.Exception)

@@ -197,9 +197,20 @@ namespace MedDoc.Tests
             Assert.Equal(60f, TestHost.Run(() => form.MedEditor.PageSettings.Height));
 
             int nPreviewPages = 0;
-            TestHost.Answer(f => { nPreviewPages = f.Controls[0].Controls.OfType<PictureBox>().Count(); return DialogResult.OK; });
+            bool bBodyInked = false;
+            TestHost.Answer(f =>
+            {
+                PictureBox[] pages = f.Controls[0].Controls.OfType<PictureBox>().ToArray();
+                nPreviewPages = pages.Length;
+                // the first page's body, below the 20 mm top margin, carries the record's text
+                System.Drawing.Bitmap page = (System.Drawing.Bitmap)pages[0].Image;
+                bBodyInked = Enumerable.Range(page.Height / 3, page.Height / 6)
+                    .Any(y => Enumerable.Range(0, page.Width).Any(x => page.GetPixel(x, y).GetBrightness() < 0.5f));
+                return DialogResult.OK;
+            });
             ClickFileMenu("mnuPrintPreview");
             Assert.True(nPreviewPages > 1, "preview pages: " + nPreviewPages);
+            Assert.True(bBodyInked, "the preview's first page has no text in its body");
 
             TestHost.Answer(DialogResult.OK);   // 选择打印机
             ClickFileMenu("mnuPrintCurrDoc");
@@ -228,6 +239,15 @@ namespace MedDoc.Tests
             Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CreateDocument("OP_MZBL_02", null)));
             IDocumentForm form = Active;
             TestHost.Run(() => form.MedEditor.InsertString("复诊：咳嗽好转。"));
+
+            // Ctrl+Enter pressed in the record (a real key press) inserts a page break where the writing goes on
+            // (two Escapes first leave the menu and the menu mode that Mono keeps after menus opened from code)
+            System.IntPtr hWnd = TestHost.Run(() => { form.MedEditor.Focus(); return TestHost.Ctrl.FindForm().Handle; });
+            System.Diagnostics.Process.Start("xdotool", "windowfocus --sync " + hWnd + " key Escape Escape ctrl+Return").WaitForExit();
+            for (int i = 0; i < 50 && !Text(form).Contains("[page]"); i++)
+                System.Threading.Thread.Sleep(100);
+            TestHost.Run(() => form.MedEditor.InsertString("查体：咽充血。"));
+            Assert.Contains("复诊：咳嗽好转。\n[page]\n查体：咽充血。", Text(form).Replace("\r\n", "\n"));
 
             Assert.True(ShortcutKey(Keys.Control | Keys.A));
             Assert.Equal(Text(form).TrimEnd('\n'), TestHost.Run(() => form.MedEditor.GetSelectedText()).TrimEnd('\n'));

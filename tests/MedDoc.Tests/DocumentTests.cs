@@ -318,6 +318,15 @@ namespace MedDoc.Tests
                     string szSavedID = Active().Document.DocID;
                     Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CloseDocument()));
 
+                    if (docInfo.FileType == "SYVILOR")
+                    {
+                        // the XML export of the structured record holds one DocBody, with its paragraphs in it
+                        Assert.True(SaveTests.WaitFtpFile(szSavedID, "xml", true));
+                        string szXml = System.IO.File.ReadAllText(System.IO.Path.Combine(SaveTests.FTP_ROOT, "P001", "2", szSavedID + ".xml"));
+                        Assert.Equal(szXml.IndexOf("<DocBody>"), szXml.LastIndexOf("<DocBody>"));
+                        Assert.Contains("<DocBody><ParaGraph", szXml);
+                    }
+
                     Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.OpenDocument(szSavedID)));
                     Assert.Equal(docInfo.FileType == "SYVILOR" ? typeof(SyviLorDocForm) : typeof(EMRPadXDocForm), Active().GetType());
                     Assert.Equal(szText, Text(Active()));

@@ -361,6 +361,28 @@ namespace MedDoc.Tests
                 Assert.True(Click("menuTable", "mnuDeleteTable"));
                 Assert.DoesNotContain("[table", Text());
                 Assert.DoesNotContain("[/table]", Text());
+
+                // 选中表格 takes the table's markup alone, and 查找下一个 goes on after it.
+                string szHead = "[table border=all valign=top]\n";
+                Rtb().Select(Rtb().TextLength, 0);
+                TestHost.Answer(DialogResult.OK);
+                Assert.True(Click("menuTable", "mnuInsertTable"));
+                TestHost.Answer(DialogResult.OK);
+                Assert.True(Click("menuTable", "mnuInsertTable"));
+                int nHead = Text().IndexOf(szHead);
+                Rtb().Select(nHead + szHead.Length, 0);
+                Assert.True(Click("menuTable", "mnuSelectTable"));
+                Assert.Equal(szHead + "\t\t\n\t\t\n\t\t\n[/table]", Rtb().SelectedText);
+                Assert.Equal(0, TestHost.Ctrl.ActiveDocument.MedEditor.FindNextText("[table"));
+                Assert.Equal(Text().IndexOf(szHead, nHead + 1), Rtb().SelectionStart);
+
+                // A row inserted below keeps the caret in its row, so the next insert above lands above that row.
+                Rtb().Select(nHead + szHead.Length, 0);
+                Rtb().SelectedText = "R1";
+                Rtb().Select(nHead + szHead.Length, 0);
+                Assert.True(ClickTool("tableToolStrip", "toolbtnInsertRowUnder"));
+                Assert.True(ClickTool("tableToolStrip", "toolbtnInsertRowUp"));
+                Assert.StartsWith(szHead + "\t\t\nR1\t\t\n\t\t\n\t\t\n\t\t\n[/table]", Text().Substring(nHead));
             });
         }
 
