@@ -538,9 +538,9 @@ namespace JalleRix.PadWrapper
             root.SetAttribute("DocID", this.m_szDocID ?? string.Empty);
             root.SetAttribute("DocTitle", this.m_szDocTitle ?? string.Empty);
             xmlDoc.AppendChild(root);
-            XmlElement body = szBodyName == null ? root : xmlDoc.CreateElement(szBodyName);
-            if (body != root)
-                root.AppendChild(body);
+            XmlElement body = root;
+            if (szBodyName != null)
+                body = (XmlElement)root.AppendChild(xmlDoc.CreateElement(szBodyName));
             foreach (string szLine in this.TextOf().Split('\n'))
             {
                 XmlElement para = xmlDoc.CreateElement("ParaGraph");
