@@ -25,7 +25,7 @@ namespace JalleRix.PadWrapper
                 textStyle.Italic = font.Italic;
                 textStyle.Underline = font.Underline;
                 //上下标以上下标字符表示,看插入点前一个字符
-                int nPos = this.m_rtb.SelectionLength > 0 ? this.m_rtb.SelectionStart : this.m_rtb.SelectionStart - 1;
+                int nPos = this.SelectionLength() > 0 ? this.m_rtb.SelectionStart : this.m_rtb.SelectionStart - 1;
                 string szText = this.TextOf();
                 if (nPos >= 0 && nPos < szText.Length)
                 {
@@ -119,7 +119,7 @@ namespace JalleRix.PadWrapper
             if (this.m_rtb.ReadOnly)
                 return 1;
             int nStart = this.m_rtb.SelectionStart;
-            int nLength = this.m_rtb.SelectionLength;
+            int nLength = this.SelectionLength();
             try
             {
                 this.BeginLoad();
@@ -136,7 +136,7 @@ namespace JalleRix.PadWrapper
                         if (!font.Equals(this.m_rtb.SelectionFont))
                             break;
                     }
-                    this.m_rtb.Select(i, j - i);
+                    this.SelectToFormat(i, j - i);
                     this.m_rtb.SelectionFont = fnFont(font);
                     i = j;
                 }
@@ -159,7 +159,12 @@ namespace JalleRix.PadWrapper
         {
             if (this.m_rtb.ReadOnly)
                 return 1;
+            int nStart = this.m_rtb.SelectionStart, nLength = this.SelectionLength();
+            this.BeginLoad();
+            this.SelectToFormat(nStart, nLength);
             this.m_rtb.SelectionColor = color;
+            this.m_rtb.Select(nStart, nLength);
+            this.EndLoad();
             this.HandleEdited();
             return 0;
         }
@@ -169,7 +174,7 @@ namespace JalleRix.PadWrapper
         /// </summary>
         public short SetTextScript(ScriptStyle scriptStyle)
         {
-            if (this.m_rtb.ReadOnly || this.m_rtb.SelectionLength == 0)
+            if (this.m_rtb.ReadOnly || this.SelectionLength() == 0)
                 return 1;
             int nStart = this.m_rtb.SelectionStart;
             char[] chars = this.m_rtb.SelectedText.ToCharArray();
@@ -209,7 +214,7 @@ namespace JalleRix.PadWrapper
         /// </summary>
         private HorizontalAlignment ParagraphAlignment(HorizontalAlignment? value)
         {
-            int nStart = this.m_rtb.SelectionStart, nLength = this.m_rtb.SelectionLength;
+            int nStart = this.m_rtb.SelectionStart, nLength = this.SelectionLength();
             int nParaStart = nStart == 0 ? 0 : this.m_rtb.Text.LastIndexOf('\n', nStart - 1) + 1;
             this.m_nSuspend++;
             try

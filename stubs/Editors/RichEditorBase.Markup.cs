@@ -62,7 +62,7 @@ namespace JalleRix.PadWrapper
             if (this.m_elementTagColor.IsEmpty || this.m_elementTagColor.A == 0)
                 return;
             int nSelStart = this.m_rtb.SelectionStart;
-            int nSelLength = this.m_rtb.SelectionLength;
+            int nSelLength = this.SelectionLength();
             this.BeginLoad();
             foreach (Match match in ELEMENT_REGEX.Matches(this.TextOf()))
             {
@@ -136,7 +136,7 @@ namespace JalleRix.PadWrapper
             if (this.m_rtb.ReadOnly)
                 return 1;
             int nStart = this.m_rtb.SelectionStart;
-            int nEnd = nStart + this.m_rtb.SelectionLength;
+            int nEnd = nStart + this.SelectionLength();
             MatchCollection matches = ELEMENT_REGEX.Matches(this.TextOf());
             int nCount = 0;
             for (int i = matches.Count - 1; i >= 0; i--)
@@ -738,7 +738,7 @@ namespace JalleRix.PadWrapper
             return this.EditTable(delegate(int[] t)
             {
                 int nStart = this.m_rtb.SelectionStart;
-                int nEnd = Math.Min(nStart + this.m_rtb.SelectionLength, LineEnd(this.TextOf(), t[3]));
+                int nEnd = Math.Min(nStart + this.SelectionLength(), LineEnd(this.TextOf(), t[3]));
                 if (nEnd == nStart)
                 {
                     int nCell, nLength;

@@ -52,8 +52,9 @@ namespace JalleRix.PadWrapper
         private List<List<PageLine>> Paginate(Graphics g, Font font, bool bForPrint)
         {
             GraphicsUnit unit = g.PageUnit;
-            g.PageUnit = GraphicsUnit.Point;
-            float fWidth = MmToPoint(this.m_pageSettings.Width - 2 * MARGIN_MM);
+            //与DrawPage一样以像素为单位量文字:Mono以点为单位时仍按像素返回宽度
+            g.PageUnit = GraphicsUnit.Pixel;
+            float fWidth = MmToPoint(this.m_pageSettings.Width - 2 * MARGIN_MM) * g.DpiY / 72f;
             float fLineHeight = font.SizeInPoints * 1.2f * Math.Max(this.m_nLineSpace, 100) / 100f;
             int nLinesPerPage = Math.Max(1, (int)(MmToPoint(this.m_pageSettings.Height - 2 * MARGIN_MM) / fLineHeight) - 2);
             List<List<PageLine>> pages = new List<List<PageLine>>();
@@ -353,7 +354,7 @@ namespace JalleRix.PadWrapper
         public short PrintDocument(PrintSettings printSettings)
         {
             int nSelStart = this.m_rtb.SelectionStart;
-            int nSelLength = this.m_rtb.SelectionLength;
+            int nSelLength = this.SelectionLength();
             this.BeginLoad();
             try
             {
@@ -384,7 +385,7 @@ namespace JalleRix.PadWrapper
         public short PreviewDocument()
         {
             int nSelStart = this.m_rtb.SelectionStart;
-            int nSelLength = this.m_rtb.SelectionLength;
+            int nSelLength = this.SelectionLength();
             this.BeginLoad();
             try
             {

@@ -613,7 +613,7 @@ namespace JalleRix.PadWrapper
             if (this.m_bEditTrace && !this.m_rtb.ReadOnly && (e.KeyCode == Keys.Back || e.KeyCode == Keys.Delete))
             {
                 int nStart = this.m_rtb.SelectionStart;
-                int nLength = this.m_rtb.SelectionLength;
+                int nLength = this.SelectionLength();
                 if (nLength == 0)
                 {
                     nLength = 1;
@@ -638,7 +638,7 @@ namespace JalleRix.PadWrapper
             }
             if (!this.m_bClickEventEnabled)
                 return;
-            if (this.m_formatBrush.Behavior != FormatBrushBehavior.None && this.m_rtb.SelectionLength > 0)
+            if (this.m_formatBrush.Behavior != FormatBrushBehavior.None && this.SelectionLength() > 0)
                 this.ApplyFormatBrush();
             if (this.EditorClick != null)
                 this.EditorClick(this, EventArgs.Empty);
@@ -683,7 +683,7 @@ namespace JalleRix.PadWrapper
 
         public short Cut()
         {
-            if (this.m_rtb.ReadOnly || this.m_rtb.SelectionLength == 0)
+            if (this.m_rtb.ReadOnly || this.SelectionLength() == 0)
                 return 1;
             if (this.Copy(true) != 0)
                 return 1;
@@ -693,14 +693,14 @@ namespace JalleRix.PadWrapper
 
         public short Copy(bool bWithFormat)
         {
-            if (this.m_rtb.SelectionLength == 0)
+            if (this.SelectionLength() == 0)
                 return 1;
             try
             {
                 DataObject data = new DataObject();
                 data.SetData(DataFormats.UnicodeText, this.m_rtb.SelectedText);
                 if (bWithFormat)
-                    data.SetData(DataFormats.Rtf, this.GetRangeRtf(this.m_rtb.SelectionStart, this.m_rtb.SelectionLength));
+                    data.SetData(DataFormats.Rtf, this.GetRangeRtf(this.m_rtb.SelectionStart, this.SelectionLength()));
                 Clipboard.SetDataObject(data, true);
                 return 0;
             }
@@ -764,7 +764,8 @@ namespace JalleRix.PadWrapper
 
         public short SelectAll()
         {
-            this.m_rtb.SelectAll();
+            //Mono的SelectAll在插入点位于以换行结尾的文本末尾时选不中文字
+            this.m_rtb.Select(0, this.m_rtb.TextLength);
             return 0;
         }
 
@@ -872,8 +873,7 @@ namespace JalleRix.PadWrapper
             if (string.IsNullOrEmpty(szFindText))
                 return 1;
             string szText = this.TextOf();
-            //Mono的SelectionLength把选区中的每个换行多算一个字符,故用选中文字的长度
-            int nIndex = szText.IndexOf(szFindText, this.m_rtb.SelectionStart + this.m_rtb.SelectedText.Length, StringComparison.CurrentCulture);
+            int nIndex = szText.IndexOf(szFindText, this.m_rtb.SelectionStart + this.SelectionLength(), StringComparison.CurrentCulture);
             if (nIndex < 0)
                 nIndex = szText.IndexOf(szFindText, StringComparison.CurrentCulture);
             if (nIndex < 0)
@@ -939,6 +939,24 @@ namespace JalleRix.PadWrapper
         }
 
         /// <summary>
+        /// 选区的长度:Mono的SelectionLength把选区中的每个换行多算一个字符,故用选中文字的长度
+        /// </summary>
+        protected int SelectionLength()
+        {
+            return this.m_rtb.SelectedText.Length;
+        }
+
+        /// <summary>
+        /// 选中一段要设格式的文字:Mono给止于行首的范围设格式时连下一行的第一个字也设上,故不含末尾的换行
+        /// </summary>
+        protected void SelectToFormat(int nStart, int nLength)
+        {
+            if (nLength > 1 && this.TextOf()[nStart + nLength - 1] == '\n')
+                nLength--;
+            this.m_rtb.Select(nStart, nLength);
+        }
+
+        /// <summary>
         /// 插入点或选中文字的字体(Mono在文末取字体会出错,此时用缺省字体)
         /// </summary>
         protected Font SelectionFont()
@@ -984,7 +1002,7 @@ namespace JalleRix.PadWrapper
         protected string GetRangeRtf(int nStart, int nLength)
         {
             int nSelStart = this.m_rtb.SelectionStart;
-            int nSelLength = this.m_rtb.SelectionLength;
+            int nSelLength = this.SelectionLength();
             this.BeginLoad();
             try
             {
@@ -1002,7 +1020,7 @@ namespace JalleRix.PadWrapper
         /// </summary>
         private string SnapshotRtf()
         {
-            return FixRtf(this.m_rtb.Rtf, null);
+            return FixRtf(this.m_rtb.Rtf, this.TextOf(), null);
         }
 
         /// <summary>
@@ -1020,10 +1038,10 @@ namespace JalleRix.PadWrapper
                     break;
             }
             rtb.Select(nStart, nLength);
-            return FixRtf(rtb.SelectedRtf, lstAlign);
+            return FixRtf(rtb.SelectedRtf, rtb.SelectedText, lstAlign);
         }
 
-        private static string FixRtf(string szRtf, List<HorizontalAlignment> lstAlign)
+        private static string FixRtf(string szRtf, string szText, List<HorizontalAlignment> lstAlign)
         {
             //Mono把大于0xFF的字符写成\'XXXX,改写为\uN?(A000-F8FF之间视为单字节字符后跟两个文字)
             szRtf = Regex.Replace(szRtf, @"\\'([0-9A-F]{4})", delegate(Match m)
@@ -1033,9 +1051,9 @@ namespace JalleRix.PadWrapper
                     return m.Value;
                 return string.Format("\\u{0}?", (short)nChar);
             });
-            //Mono在最后一行之后总多写一个\par,读回时会多出一行
+            //Mono写的\par多于换行时,最后一个是在最后一行之后多写的,读回时会多出一行
             MatchCollection pars = Regex.Matches(szRtf, @"(?<!\\)\\par(?![a-z])");
-            if (pars.Count > 0)
+            if (pars.Count > szText.Split('\n').Length - 1)
                 szRtf = szRtf.Remove(pars[pars.Count - 1].Index, 4);
             if (lstAlign == null)
                 return szRtf;
@@ -1109,7 +1127,7 @@ namespace JalleRix.PadWrapper
         #region Trace
         private void MarkDeleted(int nStart, int nLength)
         {
-            this.m_rtb.Select(nStart, nLength);
+            this.SelectToFormat(nStart, nLength);
             Font font = this.SelectionFont();
             this.m_rtb.SelectionFont = new Font(font, (font.Style | FontStyle.Strikeout) & ~FontStyle.Underline);
             this.m_rtb.SelectionColor = TRACE_DELETE_COLOR;

@@ -108,6 +108,7 @@ namespace MedDoc.Tests
             NewRecord();
             TestHost.Run(() =>
             {
+                Rtb().Select(Rtb().TextLength, 0);                 // 全选 from the end of the text, which ends in a newline
                 Assert.True(Click("menuEdit", "mnuSelectAllText"));
                 Assert.Equal(Text().TrimEnd('\n'), Rtb().SelectedText.TrimEnd('\n'));
 
@@ -317,6 +318,28 @@ namespace MedDoc.Tests
                 Assert.Equal(HorizontalAlignment.Right, Rtb().SelectionAlignment);
                 Rtb().Select(Rtb().TextLength, 0);                // the next paragraphs keep theirs
                 Assert.Equal(HorizontalAlignment.Left, Rtb().SelectionAlignment);
+            });
+        }
+
+        [Fact]
+        public void Format_BoldOnTwoLinesSelectedWithShiftDown()
+        {
+            Begin();
+            NewRecord();
+            TestHost.Run(() => { Rtb().Select(Rtb().TextLength, 0); TestHost.Ctrl.ActiveDocument.MedEditor.InsertString("查体：咽充血。"); });
+
+            // Shift+Down twice from the start (real key presses; two Escapes first leave Mono's menu mode)
+            IntPtr hWnd = TestHost.Run(() => { Rtb().Select(0, 0); Rtb().Focus(); return TestHost.Ctrl.FindForm().Handle; });
+            System.Diagnostics.Process.Start("xdotool", "windowfocus --sync " + hWnd + " key Escape Escape shift+Down shift+Down").WaitForExit();
+            for (int i = 0; i < 50 && TestHost.Run(() => Rtb().SelectedText).Count(c => c == '\n') < 2; i++)
+                System.Threading.Thread.Sleep(100);
+            TestHost.Run(() =>
+            {
+                Assert.Equal(TEMPLET_TEXT, Rtb().SelectedText);
+                Assert.True(Click("menuFormat", "mnuBold"));
+                Assert.Equal(TEMPLET_TEXT, Rtb().SelectedText);
+                Select("查");
+                Assert.False(Rtb().SelectionFont.Bold);
             });
         }
 
