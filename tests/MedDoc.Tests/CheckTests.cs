@@ -241,9 +241,7 @@ namespace MedDoc.Tests
             TestHost.Run(() => form.MedEditor.InsertString("复诊：咳嗽好转。"));
 
             // Ctrl+Enter pressed in the record (a real key press) inserts a page break where the writing goes on
-            // (two Escapes first leave the menu and the menu mode that Mono keeps after menus opened from code)
-            System.IntPtr hWnd = TestHost.Run(() => { form.MedEditor.Focus(); return TestHost.Ctrl.FindForm().Handle; });
-            System.Diagnostics.Process.Start("xdotool", "windowfocus --sync " + hWnd + " key Escape Escape ctrl+Return").WaitForExit();
+            TestHost.PressKeys(() => form.MedEditor.Focus(), "ctrl+Return");
             for (int i = 0; i < 50 && !Text(form).Contains("[page]"); i++)
                 System.Threading.Thread.Sleep(100);
             TestHost.Run(() => form.MedEditor.InsertString("查体：咽充血。"));

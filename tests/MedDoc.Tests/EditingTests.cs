@@ -328,9 +328,8 @@ namespace MedDoc.Tests
             NewRecord();
             TestHost.Run(() => { Rtb().Select(Rtb().TextLength, 0); TestHost.Ctrl.ActiveDocument.MedEditor.InsertString("查体：咽充血。"); });
 
-            // Shift+Down twice from the start (real key presses; two Escapes first leave Mono's menu mode)
-            IntPtr hWnd = TestHost.Run(() => { Rtb().Select(0, 0); Rtb().Focus(); return TestHost.Ctrl.FindForm().Handle; });
-            System.Diagnostics.Process.Start("xdotool", "windowfocus --sync " + hWnd + " key Escape Escape shift+Down shift+Down").WaitForExit();
+            // Shift+Down twice from the start, pressed for real
+            TestHost.PressKeys(() => { Rtb().Select(0, 0); Rtb().Focus(); }, "shift+Down shift+Down");
             for (int i = 0; i < 50 && TestHost.Run(() => Rtb().SelectedText).Count(c => c == '\n') < 2; i++)
                 System.Threading.Thread.Sleep(100);
             TestHost.Run(() =>

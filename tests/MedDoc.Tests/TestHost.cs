@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -114,6 +115,16 @@ namespace MedDoc.Tests
                 if (field != null) return (T)field.GetValue(target);
             }
             throw new MissingFieldException(szName);
+        }
+
+        /// <summary>
+        /// Presses keys for real (xdotool) in the control's window, after the focus step on the UI thread. Two Escapes go
+        /// first: they leave the menu and the menu mode that Mono keeps after menus opened from code.
+        /// </summary>
+        public static void PressKeys(Action focus, string szKeys)
+        {
+            IntPtr hWnd = Run(() => { focus(); return Ctrl.FindForm().Handle; });
+            Process.Start("xdotool", "windowfocus --sync " + hWnd + " key Escape Escape " + szKeys).WaitForExit();
         }
 
         /// <summary>Lets the UI thread handle its pending messages.</summary>
