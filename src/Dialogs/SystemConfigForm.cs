@@ -198,7 +198,7 @@ namespace JalleRix.MedDoc.Dialogs
         {
             // 取数据.
             List<PaperInfo> list = new List<PaperInfo>();
-            int width = 0, height = 0;
+            float width = 0f, height = 0f;
             object obj = null;
             for (int i = 0; i < this.dgvPrinterConfig.Rows.Count; i++)
             {
@@ -210,14 +210,14 @@ namespace JalleRix.MedDoc.Dialogs
                     pi.Name = obj.ToString();
                 }
                 obj = row.Cells[this.colPaperWidth.Index].Value;
-                // A cell counts only if its text parses as an int. Otherwise the PaperInfo keeps
-                // its default, so "210.5" or an empty cell is not saved as typed.
-                if (obj != null && int.TryParse(obj.ToString(), out width))
+                // A cell counts only if its text parses as a number. Otherwise the PaperInfo keeps
+                // its default, so an empty cell is not saved as typed.
+                if (obj != null && float.TryParse(obj.ToString(), out width))
                 {
                     pi.Width = width;
                 }
                 obj = row.Cells[this.colPaperHeight.Index].Value;
-                if (obj != null && int.TryParse(obj.ToString(), out height))
+                if (obj != null && float.TryParse(obj.ToString(), out height))
                 {
                     pi.Height = height;
                 }
