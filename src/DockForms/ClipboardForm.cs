@@ -70,6 +70,11 @@ namespace JalleRix.MedDoc.DockForms
             // This is only the starting text. pnlClipboardList_ControlChanged rewrites it on every
             // add or remove.
             lblItemCount.Text = String.Format("0/{0}", MAX_COLLECTION_COUNT);
+            if (m_lstClipboardItem != null)
+            {
+                pnlClipboardList.Controls.AddRange(m_lstClipboardItem.ToArray());
+                m_lstClipboardItem.Clear();
+            }
         }
 
         /// <summary>
