@@ -59,6 +59,7 @@ namespace JalleRix.MedDoc.DockForms
             // The list, label and save button are created here, so they are null until the form
             // has loaded.
             this.InitializeComponent();
+            this.btnSave.Visible = m_bShowSaveButton;
             this.UpdateBounds();
 
             this.Icon = Resources.DocBugIcon;
