@@ -604,9 +604,25 @@ namespace JalleRix.MedDoc.DockForms
             {
                 return;
             }
-            // The neighbour is taken from the flat document list, not from the sibling nodes, so
-            // the two positions only match when the siblings are adjacent in that list.
-            int targetPos = bIsDown ? pos + 1 : pos - 1;
+            // The neighbour is the sibling node that the tree move just passed, looked up in the
+            // flat document list, so the swap follows the order shown under the parent.
+            int targetPos = -1;
+            for (int i = 0; i < parentNode.Nodes.Count; i++)
+            {
+                if (parentNode.Nodes[i] == curNode)
+                {
+                    int sib = i - offset;
+                    if (sib >= 0 && sib < parentNode.Nodes.Count)
+                    {
+                        JalleRix.DataLayer.MedDocInfo sibInfo = parentNode.Nodes[sib].Data as JalleRix.DataLayer.MedDocInfo;
+                        if (sibInfo != null)
+                        {
+                            targetPos = docs.IndexOf(sibInfo);
+                        }
+                    }
+                    break;
+                }
+            }
             if (targetPos < 0 || targetPos > docs.Count - 1)
             {
                 return;
