@@ -257,6 +257,11 @@ namespace JalleRix.MedDoc.DockForms
 
         public override void OnRefreshView()
         {
+            if (this.dataGridView1 == null)
+            {
+                return;
+            }
+
             base.OnRefreshView();
 
             // Clearing first means an early return below (no record control, no patient, no data)
