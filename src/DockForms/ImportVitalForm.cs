@@ -757,8 +757,7 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
             // Rows in a row with the same hour and minute show the time only on the first of them.
-            // The comparison ignores the date, and the value is seeded with the current clock
-            // time.
+            // The comparison ignores the date, and the first row always shows its time.
             DateTime dtTimePoint = DateTime.Now;
             for (int i = 0; i < listVitalSigns.Count; i++)
             {
@@ -766,7 +765,7 @@ namespace JalleRix.MedDoc.DockForms
                 int nRow = dgvVitalData.Rows.Add();
                 DataGridViewRow row = dgvVitalData.Rows[nRow];
                 row.Tag = info;
-                if (info.TimePoint.Hour == dtTimePoint.Hour
+                if (i > 0 && info.TimePoint.Hour == dtTimePoint.Hour
                     && info.TimePoint.Minute == dtTimePoint.Minute)
                 {
                     row.Cells[colTimePoint.Index].Value = string.Empty;
