@@ -300,15 +300,15 @@ namespace JalleRix.MedDoc.DockForms
                     this.m_htPatientInfos.Add(info2.PatientID, info2);
                     this.cboPatientID.Items.Add(info2);
                 }
-                GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
-                this.SearchPatientVisitList(SystemParam.Instance.PatientInfo.ID);
-                GlobalMethods.UI.SetCursor(this, Cursors.Default);
                 // The checkbox is restored from config with the flag off. Otherwise CheckedChanged
-                // would write the value straight back and search again. The search above runs
-                // before the checkbox is restored, so it uses the checkbox state already in place.
+                // would write the value straight back and search again. The search below runs
+                // after the checkbox is restored, so it uses the saved checkbox state.
                 this.m_bSelectedChangedEventEnabled = false;
                 this.chkShowClinicVisit.Checked = SystemConfig.GetConfigData("PastDocList.ShowClinicDoc", false);
                 this.m_bSelectedChangedEventEnabled = true;
+                GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
+                this.SearchPatientVisitList(SystemParam.Instance.PatientInfo.ID);
+                GlobalMethods.UI.SetCursor(this, Cursors.Default);
             }
         }
 
@@ -346,14 +346,13 @@ namespace JalleRix.MedDoc.DockForms
                         if ((info != null) && !GlobalMethods.AppMisc.IsEmptyString(info.PatientID))
                         {
                             // The ID typed in the box may differ from the one the service returns.
-                            // The Contains check uses the typed ID but the entry is keyed by the
-                            // returned one. If the two differ and the returned ID is already
-                            // stored, Add throws on a duplicate key.
+                            // The Contains check and the entry both use the returned ID, so an
+                            // ID that is already stored is not added again.
                             if (this.m_htPatientInfos == null)
                             {
                                 this.m_htPatientInfos = new Hashtable();
                             }
-                            if (!this.m_htPatientInfos.Contains(szPatientID))
+                            if (!this.m_htPatientInfos.Contains(info.PatientID))
                             {
                                 PatInfo info2 = new PatInfo();
                                 info2.PatientID = info.PatientID;
