@@ -197,6 +197,8 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
+            this.CreateUILayout();
+
             // Deferred refreshes run only when this page becomes the active content. User changes
             // reload the type tabs, and patient or visit changes reload the document list.
             if (base.UserInfoUpdated || this.m_bNeedRefreshDocTypeView)
@@ -496,10 +498,22 @@ namespace JalleRix.MedDoc.DockForms
 
             //清空所有的标签页
             this.m_TabPanel.Container.Panel1.SuspendLayout();
-            this.m_TabPanel.Container.Panel1.Controls.Clear();
+            this.ClearAndDisposeControls(this.m_TabPanel.Container.Panel1.Controls);
             this.m_TabPanel.Container.Panel1.ResumeLayout(true);
             this.m_TabPanel.SuspendLayout();
+            List<TabButton> lstOldTabButtons = new List<TabButton>();
+            for (int i = 0; i < this.m_TabPanel.TabButtons.Count; i++)
+            {
+                lstOldTabButtons.Add(this.m_TabPanel.TabButtons[i]);
+            }
             this.m_TabPanel.TabButtons.Clear();
+            foreach (TabButton oldTabButton in lstOldTabButtons)
+            {
+                if (oldTabButton != null && !oldTabButton.IsDisposed)
+                {
+                    oldTabButton.Dispose();
+                }
+            }
             this.m_TabPanel.ResumeLayout(true);
             this.m_TabPanel.Update();
 
@@ -590,7 +604,7 @@ namespace JalleRix.MedDoc.DockForms
             this.m_TabPanel.Container.Panel1.SuspendLayout();
             if (this.m_TabPanel.Container.Panel1.Controls.Count > 0)
             {
-                this.m_TabPanel.Container.Panel1.Controls.Clear();
+                this.ClearAndDisposeControls(this.m_TabPanel.Container.Panel1.Controls);
             }
             this.m_TabPanel.Container.Panel1.ResumeLayout(true);
             this.m_TabPanel.Container.Panel1.Update();
@@ -619,6 +633,17 @@ namespace JalleRix.MedDoc.DockForms
             }
 
             this.LoadDocTypePanel(lstDocTypeInfos);
+        }
+
+        private void ClearAndDisposeControls(Control.ControlCollection controls)
+        {
+            Control[] oldControls = new Control[controls.Count];
+            controls.CopyTo(oldControls, 0);
+            controls.Clear();
+            foreach (Control control in oldControls)
+            {
+                control.Dispose();
+            }
         }
 
         private void TabPanel_Selected(object sender, TabPanelEventArgs e)
@@ -1768,16 +1793,31 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
             // The tree Tag holds the flat list of every document for the visit, in the order it
-            // was loaded. The move is mirrored there by swapping neighbours in that flat list. For
-            // example, [A, B, C] with B moved down becomes [A, C, B].
+            // was loaded. The move is mirrored there by swapping the two documents that the tree
+            // move exchanged. For example, [A, B, C] with B moved down becomes [A, C, B].
             int iCurrentPos = lstMedDocInfos.IndexOf(medDocInfo);
             if (iCurrentPos < 0)
             {
                 return;
             }
-            // Neighbours are taken from the flat list, not the tree. The bounds check stops a swap
-            // past either end of the list.
-            int iTargetPos = bIsDown ? iCurrentPos + 1 : iCurrentPos - 1;
+            // The neighbour is the node the tree move swapped with, found in its group.
+            int iTargetPos = -1;
+            for (int i = 0; i < combinNode.Nodes.Count; i++)
+            {
+                if (combinNode.Nodes[i] == medDocNode)
+                {
+                    int iNeighbour = i - iOffset;
+                    if (iNeighbour >= 0 && iNeighbour < combinNode.Nodes.Count)
+                    {
+                        MedDocInfo neighbourDoc = combinNode.Nodes[iNeighbour].Data as MedDocInfo;
+                        if (neighbourDoc != null)
+                        {
+                            iTargetPos = lstMedDocInfos.IndexOf(neighbourDoc);
+                        }
+                    }
+                    break;
+                }
+            }
             if (iTargetPos < 0 || iTargetPos > lstMedDocInfos.Count - 1)
             {
                 return;
