@@ -375,7 +375,7 @@ namespace JalleRix.MedDoc.Document
             if (docTypeInfo == null)
             {
                 GlobalMethods.MessageBox.Show("无法保存病历文档,未查询到病历类型信息!");
-                return 0;
+                return 1;
             }
 
             //用于解决：段落过滤切换时，Editor的Modified状态被清除的情况。
