@@ -484,7 +484,7 @@ namespace JalleRix.MedDoc.Document
             {
                 GlobalMethods.MessageBox.Show(
                     "无法保存病历文档,未查询到病历类型信息!");
-                return ResultCode.SUCCESS;
+                return ResultCode.FAIL;
             }
 
             //设定编辑器为更改状态,保证一定会生成文档
