@@ -1761,7 +1761,7 @@ namespace JalleRix.MedDoc
             if (docTypeInfo == null)
             {
                 GlobalMethods.MessageBox.Show("无法保存病历文档,未查询到病历类型信息!");
-                return 0;
+                return 1;
             }
 
             if ((docForm.MedEditor == null) || (docForm.MedEditor.IsDisposed))
