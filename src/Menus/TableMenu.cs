@@ -422,6 +422,10 @@ namespace JalleRix.MedDoc.Menus
             // This runs when the select submenu opens, after the parent OnDropDownOpened has run.
             // If there is no document, mnuSelectCell keeps whatever visibility was set the last
             // time.
+            if (MedDocCtrl == null || MedDocCtrl.IsDisposed)
+            {
+                return;
+            }
             IDocumentForm docForm = (IDocumentForm)MedDocCtrl.ActiveDocument;
             if (docForm == null || docForm.Document == null)
             {
