@@ -777,8 +777,9 @@ namespace JalleRix.MedDoc.ToolBars
                 return;  
             }
             bool existFontName = false;
-            // The list is filled only on the first drop-down, so before it has been opened no
-            // typed name matches and the error is shown.
+            // The list is loaded here as well if the drop-down has not been opened yet, so a typed
+            // name can be matched.
+            this.toolcboFontName_DropDown(this.toolcboFontName, EventArgs.Empty);
             for (int i = 0; i < this.toolcboFontName.Items.Count; i++)
             {
                 if (this.toolcboFontName.Items[i].ToString().ToLower().Trim() == inputFontName)
