@@ -830,6 +830,9 @@ namespace JalleRix.MedDoc.ToolBars
             // disabled and only the zoom text is skipped.
             if (Frm == null) return;
 
+            // 记录新激活文档的修改状态
+            m_bLastModified = Frm.MedEditor.IsModified;
+
             // 设置页面缩放比例
             toolcboPageZoom.Text = Frm.MedEditor.PageZoom;            
         }
