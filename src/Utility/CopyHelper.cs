@@ -128,6 +128,7 @@ namespace JalleRix.MedDoc.Utility {
                 if (m_nCopyCount >= 2) {
                     m_nCopyCount = 0;
                     m_MedDocCtrl.ShowClipboardForm();
+                    clipboardForm = m_MedDocCtrl.ClipboardForm;
                 } else {
                     if (m_ClipboardItem != null && !m_ClipboardItem.IsDisposed) {
                         m_ClipboardItem.Dispose();
