@@ -725,7 +725,8 @@ namespace JalleRix.MedDoc.Utility
                             if (GetPropertyValue(
                                 szConditionParam, ref objValue))
                             {
-                                szParams[j] = objValue as string;
+                                string szValue = objValue as string;
+                                szParams[j] = szValue == null ? null : szValue.Replace("'", "''");
                             }
                         }
                     }
