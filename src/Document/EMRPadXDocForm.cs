@@ -329,7 +329,7 @@ namespace JalleRix.MedDoc.Document
             if (docTypeInfo == null)
             {
                 GlobalMethods.MessageBox.Show("无法保存病历文档,未查询到病历类型信息!");
-                return 0;
+                return 1;
             }
 
             //保证编辑器一定生成文档数据
