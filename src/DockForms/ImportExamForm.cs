@@ -112,6 +112,11 @@ namespace JalleRix.MedDoc.DockForms
         /// </summary>
         public override void OnRefreshView()
         {
+            if (this.txtExamDetails == null)
+            {
+                return;
+            }
+
             base.OnRefreshView();
 
             this.txtExamDetails.Text = "检查单号：" +

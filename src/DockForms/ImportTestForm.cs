@@ -397,6 +397,11 @@ namespace JalleRix.MedDoc.DockForms
 
         public override void OnRefreshView()
         {
+            if (this.txtTestDetails == null)
+            {
+                return;
+            }
+
             base.OnRefreshView();
 
             // The view is reset before any check, so with no patient or visit the panel is left

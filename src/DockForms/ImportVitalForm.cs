@@ -195,6 +195,11 @@ namespace JalleRix.MedDoc.DockForms
         /// </remarks>
         public override void OnRefreshView()
         {
+            if (this.dgvVitalData == null)
+            {
+                return;
+            }
+
             // 刷新病人信息或就诊信息是否变更的判断标识
             base.OnRefreshView();
             // 清空生命体征列表

@@ -277,6 +277,11 @@ namespace JalleRix.MedDoc.DockForms
         public override void OnRefreshView()
         {
             PatientInfo patientInfo;
+            if (this.cboPatientID == null)
+            {
+                return;
+            }
+
             base.OnRefreshView();
             if (((base.MedDocCtrl != null) && !base.MedDocCtrl.IsDisposed) && ((patientInfo = SystemParam.Instance.PatientInfo) != null))
             {
