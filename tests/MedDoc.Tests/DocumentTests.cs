@@ -110,6 +110,34 @@ namespace MedDoc.Tests
         }
 
         [Fact]
+        public void StartPage_MovingARecordSwapsItWithItsNeighbourInTheGroup()
+        {
+            TestHost.Login();
+            // 入院记录 stands between two 病程记录 in the visit's order: 首次, 入院, 日常, the rest.
+            MedDocList docs = null;
+            DataAccess.GetDocInfos("P001", "2", "IP", DateTime.MinValue, string.Empty, ref docs);
+            string[] first = { "P001_IP_BCJL_01_20240601100000", "P001_IP_RYJL_01_20240601090000", "P001_IP_BCJL_02_20240602090000" };
+            DataAccess.UpdateDocOrder(docs.OrderBy(d => (uint)Array.IndexOf(first, d.DocSetID)).Select(d => d.DocID).ToList());
+            try
+            {
+                TestHost.Run(() =>
+                {
+                    TestHost.Ctrl.CreateDocument();
+                    StartPageForm startPage = TestHost.Private<StartPageForm>(TestHost.Ctrl, "m_StartPageForm");
+                    VirtualTree tree = TestHost.Private<VirtualTree>(startPage, "m_VirtualTree");
+                    tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Data is MedDocInfo && ((MedDocInfo)n.Data).DocSetID == first[2]);
+                    Invoke(startPage, "MoveUpButton_Click", null, EventArgs.Empty);
+                });
+                DataAccess.GetDocInfos("P001", "2", "IP", DateTime.MinValue, string.Empty, ref docs);
+                Assert.Equal(new[] { first[2], first[1], first[0] }, docs.Select(d => d.DocSetID).Take(3));
+            }
+            finally
+            {
+                CloseAll();
+            }
+        }
+
+        [Fact]
         public void OpenDocument_MergedViewFollowsRecordOrderAndRefreshes()
         {
             TestHost.Login();
@@ -245,6 +273,15 @@ namespace MedDoc.Tests
                 TestHost.Answer(DialogResult.Cancel);
                 Assert.Equal(2, TestHost.Run(() => TestHost.Ctrl.CloseAllDocuments()));
                 Assert.Single(TestHost.Run(() => TestHost.Ctrl.Documents));
+
+                // A record whose type is not found is not saved: Yes then keeps it open.
+                FieldInfo docType = typeof(DocumentInfo).GetField("m_szDocTypeID", BindingFlags.NonPublic | BindingFlags.Instance);
+                string szDocTypeID = TestHost.Run(() => Active().Document.DocTypeID);
+                TestHost.Run(() => docType.SetValue(Active().Document, "NO_SUCH_TYPE"));
+                TestHost.Answer(DialogResult.Yes);
+                Assert.Equal(1, TestHost.Run(() => TestHost.Ctrl.CloseDocument()));
+                Assert.Equal(szDocID, Active().Document.DocID);
+                TestHost.Run(() => docType.SetValue(Active().Document, szDocTypeID));
 
                 TestHost.Answer(DialogResult.No);
                 Assert.Equal(0, TestHost.Run(() => TestHost.Ctrl.CloseAllDocuments()));

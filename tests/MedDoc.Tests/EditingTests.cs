@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using JalleRix.Common;
 using JalleRix.DataLayer;
 using JalleRix.MedDoc.Document;
 using JalleRix.MedDoc.Utility;
@@ -209,6 +210,37 @@ namespace MedDoc.Tests
             TestHost.Answer(DialogResult.No);
             TestHost.Run(() => { Rtb().Select(0, 0); Assert.True(Click("menuEdit", "mnuSelectPaste")); });
             Assert.StartsWith("咳嗽减轻咳嗽减轻日常病程记录", TestHost.Run(() => Text()));
+        }
+
+        [Fact]
+        public void ClipboardWindow_PopsUpOnTheSecondCopyWithBothCopies()
+        {
+            Begin();
+            NewRecord();
+            TestHost.Run(() => { if (TestHost.Ctrl.ClipboardForm != null) TestHost.Ctrl.ClipboardForm.Dispose(); });
+            SystemConfig.WriteConfigData("ClipboardForm.AutoPopup", true.ToString());
+            try
+            {
+                foreach (string szText in new[] { "咳嗽减轻", "体温正常" })
+                {
+                    TestHost.Run(() =>
+                    {
+                        Rtb().Focus();
+                        Select(szText);
+                        Assert.True(ClickTool("funcToolStrip", "toolbtnCopy"));
+                    });
+                    WaitClipboard();
+                }
+                TestHost.Run(() =>
+                {
+                    Panel list = TestHost.Private<Panel>(TestHost.Ctrl.ClipboardForm, "pnlClipboardList");
+                    Assert.Equal(new[] { "咳嗽减轻", "体温正常" }, list.Controls.OfType<ClipboardItem>().Select(i => i.DisplayData.ToString()));
+                });
+            }
+            finally
+            {
+                SystemConfig.WriteConfigData("ClipboardForm.AutoPopup", false.ToString());
+            }
         }
 
         [Fact]
