@@ -8,8 +8,7 @@ using System.Windows.Forms;
 
 using JalleRix.DataLayer;
 using WeifenLuo.WinFormsUI.Docking;
-using McUp = JalleRix.Common.GlobalMethods;
-using SpSys = JalleRix.DataLayer.SystemParam;
+using GlobalMethods = JalleRix.Common.GlobalMethods;
 
 #endregion
 
@@ -367,15 +366,15 @@ namespace JalleRix.MedDoc.DockForms
                 return;
             }
 
-            if (SpSys.Instance.PatientInfo == null || SpSys.Instance.VisitInfo == null)
+            if (SystemParam.Instance.PatientInfo == null || SystemParam.Instance.VisitInfo == null)
             {
                 return;
             }
 
-            McUp.UI.SetCursor(this, Cursors.WaitCursor);
+            GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
 
-            string patientID = SpSys.Instance.PatientInfo.ID;
-            string visitID = SpSys.Instance.VisitInfo.ID;
+            string patientID = SystemParam.Instance.PatientInfo.ID;
+            string visitID = SystemParam.Instance.VisitInfo.ID;
             List<MedOrderInfo> orderList = null;
             short shRet = DataLayer.DataAccess.GetInpOrderList(patientID, visitID, ref orderList);
             // Return codes 0 and 2 both carry on to the list checks. Any other code is reported as
@@ -383,14 +382,14 @@ namespace JalleRix.MedDoc.DockForms
             if (shRet != 0 && shRet != 2)
             {
                 this.DockHandler.Activate();
-                McUp.UI.SetCursor(this, Cursors.Default);
-                McUp.MessageBox.Show("查询医嘱列表失败!");
+                GlobalMethods.UI.SetCursor(this, Cursors.Default);
+                GlobalMethods.MessageBox.Show("查询医嘱列表失败!");
                 return;
             }
 
             if (orderList == null || orderList.Count == 0)
             {
-                McUp.UI.SetCursor(this, Cursors.Default);
+                GlobalMethods.UI.SetCursor(this, Cursors.Default);
                 return;
             }
 
@@ -538,7 +537,7 @@ namespace JalleRix.MedDoc.DockForms
                 dataGridView1.CurrentCell = dataGridView1.Rows[count - 1].Cells[0];
             }
 
-            McUp.UI.SetCursor(this, Cursors.Default);
+            GlobalMethods.UI.SetCursor(this, Cursors.Default);
         }
 
         /// <summary>
@@ -610,7 +609,7 @@ namespace JalleRix.MedDoc.DockForms
 
             this.Update();
 
-            McUp.UI.SetCursor(this, Cursors.WaitCursor);
+            GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
 
             System.Text.StringBuilder strBuilder = new System.Text.StringBuilder();
             // Each selected row is sent in a separate ImportTextData call, ending with a
@@ -635,7 +634,7 @@ namespace JalleRix.MedDoc.DockForms
                 }
             }
 
-            McUp.UI.SetCursor(this, Cursors.Default);
+            GlobalMethods.UI.SetCursor(this, Cursors.Default);
         }
 
         /// <summary>
@@ -656,7 +655,7 @@ namespace JalleRix.MedDoc.DockForms
 
             this.Update();
 
-            McUp.UI.SetCursor(this, Cursors.WaitCursor);
+            GlobalMethods.UI.SetCursor(this, Cursors.WaitCursor);
 
             string str;
             object o;
@@ -681,7 +680,7 @@ namespace JalleRix.MedDoc.DockForms
                 strBuilder.Append(row.Cells[colOrderText.Index].Value);
 
                 o = row.Cells[colDosage.Index].Value;
-                if (o != null && McUp.AppMisc.IsEmptyString(o.ToString()) == false)
+                if (o != null && GlobalMethods.AppMisc.IsEmptyString(o.ToString()) == false)
                 {
                     strBuilder.Append(" ");
                     strBuilder.Append(o);
@@ -689,27 +688,27 @@ namespace JalleRix.MedDoc.DockForms
                 // Units follow the dosage with no space between them, e.g. dosage "0.5" and units
                 // "g" give "0.5g".
                 o = row.Cells[colDosageUnits.Index].Value;
-                if (o != null && McUp.AppMisc.IsEmptyString(o.ToString()) == false)
+                if (o != null && GlobalMethods.AppMisc.IsEmptyString(o.ToString()) == false)
                 {
                     strBuilder.Append(o);
                 }
 
                 o = row.Cells[colAdministration.Index].Value;
-                if (o != null && McUp.AppMisc.IsEmptyString(o.ToString()) == false)
+                if (o != null && GlobalMethods.AppMisc.IsEmptyString(o.ToString()) == false)
                 {
                     strBuilder.Append(" ");
                     strBuilder.Append(o);
                 }
 
                 o = row.Cells[colFrequency.Index].Value;
-                if (o != null && McUp.AppMisc.IsEmptyString(o.ToString()) == false)
+                if (o != null && GlobalMethods.AppMisc.IsEmptyString(o.ToString()) == false)
                 {
                     strBuilder.Append(" ");
                     strBuilder.Append(o);
                 }
 
                 o = row.Cells[colFreqDetail.Index].Value;
-                if (o != null && McUp.AppMisc.IsEmptyString(o.ToString()) == false)
+                if (o != null && GlobalMethods.AppMisc.IsEmptyString(o.ToString()) == false)
                 {
                     strBuilder.Append(" ");
                     strBuilder.Append(o);
@@ -718,7 +717,7 @@ namespace JalleRix.MedDoc.DockForms
                     // kept, which drops the time, and " 停" is added. A value shorter than 10
                     // characters is written as "无".
                     o = row.Cells[colEndDate.Index].Value;
-                if (o != null && McUp.AppMisc.IsEmptyString(o.ToString()) == false)
+                if (o != null && GlobalMethods.AppMisc.IsEmptyString(o.ToString()) == false)
                 {
                     strBuilder.Append(" ");
                     str = "无";
@@ -738,7 +737,7 @@ namespace JalleRix.MedDoc.DockForms
                 }
             }
 
-            McUp.UI.SetCursor(this, Cursors.Default);
+            GlobalMethods.UI.SetCursor(this, Cursors.Default);
         }
 
         /// <summary>
@@ -754,7 +753,7 @@ namespace JalleRix.MedDoc.DockForms
                 return m_ImportConfigInfo;
             }
 
-            DataLayer.UserInfo userInfo = SpSys.Instance.UserInfo;
+            DataLayer.UserInfo userInfo = SystemParam.Instance.UserInfo;
             if (userInfo == null)
             {
                 return null;
@@ -1010,7 +1009,7 @@ namespace JalleRix.MedDoc.DockForms
             short shRet = this.MedDocCtrl.ImportTextData(strText.ToString());
             if (shRet != 0)
             {
-                McUp.MessageBox.Show("数据导入错误，请重试！");
+                GlobalMethods.MessageBox.Show("数据导入错误，请重试！");
             }
         }
 
