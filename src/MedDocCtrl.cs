@@ -3399,7 +3399,7 @@ namespace JalleRix.MedDoc
 
             // Sub-records are inserted under the host type. If the current type has no host, it is
             // its own host.
-            using (Dialogs.InsertDocumentForm dlg = new MedDoc.Dialogs.InsertDocumentForm(this as MedDocCtrl))
+            using (Dialogs.InsertDocumentForm dlg = new MedDoc.Dialogs.InsertDocumentForm(this))
             {
                 if (AppMisc.IsEmptyString(docTypeInfo.HostTypeID))
                 {

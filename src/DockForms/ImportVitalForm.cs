@@ -244,7 +244,7 @@ namespace JalleRix.MedDoc.DockForms
                         DateTime dtCurrent = new DateTime(1900, 1, 1);
                         for (int i = 0; i < listVitalSigns.Count; i++)
                         {
-                            VitalSignsInfo info = (VitalSignsInfo)listVitalSigns[i];
+                            VitalSignsInfo info = listVitalSigns[i];
                             if (info == null)
                             {
                                 continue;
@@ -422,7 +422,7 @@ namespace JalleRix.MedDoc.DockForms
                 return null;
             }
             // Only the first configuration returned is used.
-            m_ImportConfigInfo = (ImportConfigInfo)listConfigInfo[0];
+            m_ImportConfigInfo = listConfigInfo[0];
             return m_ImportConfigInfo;
         }
 

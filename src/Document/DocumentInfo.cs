@@ -771,7 +771,7 @@ namespace JalleRix.MedDoc.Document
 
             // A record time equal to the database default means it was never set, so the document
             // time is used instead and the UI never shows that placeholder time.
-            if (docInfo.RecordTime == ((DbTypeBase)docInfo).DefaultTime)
+            if (docInfo.RecordTime == docInfo.DefaultTime)
             {
                 pInfo.m_dtRecordTime = docInfo.DocTime;
             }

@@ -104,7 +104,7 @@ namespace JalleRix.MedDoc.Document
                     return null;
                 }
 
-                return winWordCtrl1 as IMedEditor;
+                return winWordCtrl1;
             }
         }
 

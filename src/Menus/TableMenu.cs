@@ -326,9 +326,7 @@ namespace JalleRix.MedDoc.Menus
             {
                 return;
             }
-            // This is an explicit cast, so an active document that does not implement
-            // IDocumentForm throws InvalidCastException instead of yielding null.
-            IDocumentForm docForm = (IDocumentForm)MedDocCtrl.ActiveDocument;
+            IDocumentForm docForm = MedDocCtrl.ActiveDocument;
             // A document still downloading over FTP, or in state None, is not editable. In those
             // states the entries stay disabled, and the visibility set on an earlier opening is
             // left unchanged.
@@ -426,7 +424,7 @@ namespace JalleRix.MedDoc.Menus
             {
                 return;
             }
-            IDocumentForm docForm = (IDocumentForm)MedDocCtrl.ActiveDocument;
+            IDocumentForm docForm = MedDocCtrl.ActiveDocument;
             if (docForm == null || docForm.Document == null)
             {
                 return;

@@ -169,7 +169,7 @@ namespace JalleRix.MedDoc.SysCache
 
             for (int i = 0; i < docTypeList.Count; i++)
             {
-                UserDocType userDocType = docTypeList[i] as UserDocType;
+                UserDocType userDocType = docTypeList[i];
                 if (userDocType == null || string.IsNullOrEmpty(userDocType.DocTypeID))
                 {
                     continue;
@@ -335,7 +335,7 @@ namespace JalleRix.MedDoc.SysCache
             string szkey = null;
             for (int i = 0; i < docTypeList.Count; i++)
             {
-                DeptDocType ddt = docTypeList[i] as DeptDocType;
+                DeptDocType ddt = docTypeList[i];
                 if ((ddt == null) || string.IsNullOrEmpty(ddt.DocTypeID))
                 {
                     continue;
