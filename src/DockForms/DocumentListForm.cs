@@ -607,20 +607,13 @@ namespace JalleRix.MedDoc.DockForms
             // The neighbour is the sibling node that the tree move just passed, looked up in the
             // flat document list, so the swap follows the order shown under the parent.
             int targetPos = -1;
-            for (int i = 0; i < parentNode.Nodes.Count; i++)
+            int sib = parentNode.Nodes.IndexOf(curNode) - offset;
+            if (sib >= 0 && sib < parentNode.Nodes.Count)
             {
-                if (parentNode.Nodes[i] == curNode)
+                JalleRix.DataLayer.MedDocInfo sibInfo = parentNode.Nodes[sib].Data as JalleRix.DataLayer.MedDocInfo;
+                if (sibInfo != null)
                 {
-                    int sib = i - offset;
-                    if (sib >= 0 && sib < parentNode.Nodes.Count)
-                    {
-                        JalleRix.DataLayer.MedDocInfo sibInfo = parentNode.Nodes[sib].Data as JalleRix.DataLayer.MedDocInfo;
-                        if (sibInfo != null)
-                        {
-                            targetPos = docs.IndexOf(sibInfo);
-                        }
-                    }
-                    break;
+                    targetPos = docs.IndexOf(sibInfo);
                 }
             }
             if (targetPos < 0 || targetPos > docs.Count - 1)

@@ -501,19 +501,7 @@ namespace JalleRix.MedDoc.DockForms
             this.ClearAndDisposeControls(this.m_TabPanel.Container.Panel1.Controls);
             this.m_TabPanel.Container.Panel1.ResumeLayout(true);
             this.m_TabPanel.SuspendLayout();
-            List<TabButton> lstOldTabButtons = new List<TabButton>();
-            for (int i = 0; i < this.m_TabPanel.TabButtons.Count; i++)
-            {
-                lstOldTabButtons.Add(this.m_TabPanel.TabButtons[i]);
-            }
-            this.m_TabPanel.TabButtons.Clear();
-            foreach (TabButton oldTabButton in lstOldTabButtons)
-            {
-                if (oldTabButton != null && !oldTabButton.IsDisposed)
-                {
-                    oldTabButton.Dispose();
-                }
-            }
+            this.ClearAndDisposeControls(this.m_TabPanel.TabButtons);
             this.m_TabPanel.ResumeLayout(true);
             this.m_TabPanel.Update();
 
@@ -635,7 +623,7 @@ namespace JalleRix.MedDoc.DockForms
             this.LoadDocTypePanel(lstDocTypeInfos);
         }
 
-        private void ClearAndDisposeControls(Control.ControlCollection controls)
+        private void ClearAndDisposeControls(IList controls)
         {
             Control[] oldControls = new Control[controls.Count];
             controls.CopyTo(oldControls, 0);
@@ -1802,20 +1790,13 @@ namespace JalleRix.MedDoc.DockForms
             }
             // The neighbour is the node the tree move swapped with, found in its group.
             int iTargetPos = -1;
-            for (int i = 0; i < combinNode.Nodes.Count; i++)
+            int iNeighbour = combinNode.Nodes.IndexOf(medDocNode) - iOffset;
+            if (iNeighbour >= 0 && iNeighbour < combinNode.Nodes.Count)
             {
-                if (combinNode.Nodes[i] == medDocNode)
+                MedDocInfo neighbourDoc = combinNode.Nodes[iNeighbour].Data as MedDocInfo;
+                if (neighbourDoc != null)
                 {
-                    int iNeighbour = i - iOffset;
-                    if (iNeighbour >= 0 && iNeighbour < combinNode.Nodes.Count)
-                    {
-                        MedDocInfo neighbourDoc = combinNode.Nodes[iNeighbour].Data as MedDocInfo;
-                        if (neighbourDoc != null)
-                        {
-                            iTargetPos = lstMedDocInfos.IndexOf(neighbourDoc);
-                        }
-                    }
-                    break;
+                    iTargetPos = lstMedDocInfos.IndexOf(neighbourDoc);
                 }
             }
             if (iTargetPos < 0 || iTargetPos > lstMedDocInfos.Count - 1)
