@@ -116,6 +116,7 @@ namespace MedDoc.Tests
             // 入院记录 stands between two 病程记录 in the visit's order: 首次, 入院, 日常, the rest.
             MedDocList docs = null;
             DataAccess.GetDocInfos("P001", "2", "IP", DateTime.MinValue, string.Empty, ref docs);
+            List<string> original = docs.Select(d => d.DocID).ToList();
             string[] first = { "P001_IP_BCJL_01_20240601100000", "P001_IP_RYJL_01_20240601090000", "P001_IP_BCJL_02_20240602090000" };
             DataAccess.UpdateDocOrder(docs.OrderBy(d => (uint)Array.IndexOf(first, d.DocSetID)).Select(d => d.DocID).ToList());
             try
@@ -133,6 +134,8 @@ namespace MedDoc.Tests
             }
             finally
             {
+                // The other tests find the visit's records in their earlier order.
+                DataAccess.UpdateDocOrder(original);
                 CloseAll();
             }
         }
