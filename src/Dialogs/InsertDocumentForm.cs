@@ -639,13 +639,12 @@ namespace JalleRix.MedDoc.Dialogs
             string szMessage = treeNode.FullPath;
             ShowStatusInfo(szMessage, false);
 
-            //清空当前模板对象
-            m_currTempletInfo = null;
-
             //默认模板
             DocTypeInfo docTypeInfo = treeNode.Tag as DocTypeInfo;
             if (docTypeInfo != null)
             {
+                //清空当前模板对象
+                m_currTempletInfo = null;
                 if (ShowDocumentForm(DocumentInfo.Create(docTypeInfo)))
                 {
                     m_DocumentForm.CreateDocument(docTypeInfo);

@@ -196,6 +196,36 @@ namespace MedDoc.Tests
                     menu.HideDropDown();
                     SetSerialWriting(true);
 
+                    //under template review, an unreviewed template still shown after its folder is selected is refused
+                    Exception error = null;
+                    TestHost.Answer(f =>
+                    {
+                        f.BeginInvoke((MethodInvoker)delegate
+                        {
+                            SystemOption option = SystemParam.Instance.SystemOption;
+                            option.GetType().GetProperty("NeedCheckTemplet").SetValue(option, true);
+                            try
+                            {
+                                TreeView tree = TestHost.Private<TreeView>(f, "treeView1");
+                                TreeNode folder = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "日常病程记录");
+                                for (int i = 0; i < 2; i++) { folder.Expand(); folder = folder.Nodes[0]; }
+                                folder.Expand();
+                                ((TempletInfo)folder.Nodes[0].Tag).CheckStatus = TempletCheckStatus.NotCheck;
+                                tree.SelectedNode = folder.Nodes[0];
+                                tree.SelectedNode = folder;
+                                TestHost.Private<Button>(f, "btnInsert").PerformClick();
+                            }
+                            catch (Exception ex) { error = ex; }
+                            option.GetType().GetProperty("NeedCheckTemplet").SetValue(option, false);
+                            f.DialogResult = DialogResult.Cancel;
+                        });
+                        return DialogResult.None;
+                    });
+                    Click("menuInsert", "mnuInsertDocument");
+                    Assert.Null(error);
+                    Assert.Contains(TestHost.Messages, m => m.Contains("模板尚未审核通过"));
+                    Assert.DoesNotContain("双肺湿啰音", DocText());
+
                     List<string> types = null;
                     TestHost.Answer(f =>
                     {
