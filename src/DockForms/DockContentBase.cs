@@ -119,17 +119,6 @@ namespace JalleRix.MedDoc.DockForms
         #region 构造方法/事件绑定
 
         /// <summary>
-        /// Menu components are built on load, not in the constructor. Before OnLoad,
-        /// contextMenuStrip and its items are null.
-        /// </summary>
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            this.InitializeComponent();
-            this.TabPageContextMenuStrip = this.contextMenuStrip;
-        }
-
-        /// <summary>
         /// 构造方法
         /// </summary>
         public DockContentBase()
@@ -143,6 +132,11 @@ namespace JalleRix.MedDoc.DockForms
         /// <param name="parent">父窗体对象</param>
         public DockContentBase(MedDocCtrl parent)
         {
+            // The menu and the window defaults are built first, so a derived window's own
+            // InitializeComponent, run after this constructor, keeps its size, name and back colour.
+            this.InitializeComponent();
+            this.TabPageContextMenuStrip = this.contextMenuStrip;
+
             // With a null or disposed control nothing is subscribed, so the window never receives
             // any of the document events below.
             this.m_MedDocCtrl = parent;

@@ -127,6 +127,8 @@ namespace MedDoc.Tests
                 object page = TestHost.Private<object>(TestHost.Ctrl, "m_StartPageForm");
                 TabPanel tabs = TestHost.Private<TabPanel>(page, "m_TabPanel");
                 VirtualTree tree = TestHost.Private<VirtualTree>(page, "m_VirtualTree");
+                // The page keeps the back colour its own designer code gives it.
+                Assert.Equal(Color.FromArgb(240, 240, 240).ToArgb(), ((Form)page).BackColor.ToArgb());
 
                 // Tabs: a click on another tab makes it active and raises Selected once; the active tab raises nothing.
                 Assert.Equal(new[] { "入院记录", "病程记录", "出院记录" }, tabs.TabButtons.Select(t => t.Text).ToArray());
